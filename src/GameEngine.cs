@@ -1,6 +1,114 @@
 using UnityEngine;
+using System.Collections;
+using System.IO;
 
 public partial class GameEngine : MonoBehaviour { 
+    public const int GAME_STATE_INIT = 0;
+    public const int GAME_STATE_PLAYING = 1;
+    const int BLOCKS_POWER_COLUM = GameCube.POWER_TYPE_COLUM;
+    const int BLOCKS_POWER_BOMB3 = GameCube.POWER_TYPE_WRAP;
+    // Frames between two sweeps of the diamond tips.
+    const int DIMAOND_TIPS_FRAME_GAP_TOTAL = 40;
+    const int OUTPUT_LOG_BUFFER_LEN = 4096;
+    // Auto test scores of a move.
+    const int MOVE_SCORE_FORM_SUPER = 1000;
+    const int MOVE_SCORE_SUPER_POWER_SUPER_POWER = 10000;
+    const int MOVE_SCORE_SUPER_POWER_AND_BUTTERFLY = 3500;
+    const int MOVE_SCORE_SUPER_POWER_AND_BALL = 300;
+    const int MOVE_SCORE_NON_NORMAL_TARGET_WINDMILL_MATCH = 120;
+    const int MOVE_SCORE_NON_NORMAL_TARGET_WINDMILL_NOT_MATCH = 20;
+    const int MOVE_SCORE_NON_NORMAL_TARGET_PAN_MATCH = 100;
+    const int MOVE_SCORE_NON_NORMAL_TARGET_FOAM_MATCH = 100;
+    // Units a second that the view slides at the start.
+    const float VIEW_WINDOW_SLIDE_SPEED = 400;
+    // Seconds an untouched board waits before the hint shows.
+    const float HINT_IDLE_TIME = 5;
+    const int REINIT_TRY_TIMES_MAX = 10;
+
+    static GameEngine _instance;
+
+    // Filled by the scene.
+    public GameObject cubePrefab;
+    public GameObject cubeBackgroundPrefab;
+    public GameObject cubePowerGenBulletPrefab;
+    public GameObject gameVictoryParticlePrefab;
+    public GameObject diamondTipsPrefab;
+    public bool autoTest;
+    public int autoTestStartLevel = 1;
+    public int autoTestEndLevel = 1;
+    public bool autoTestCaptureSnapshotFlag;
+    public int tileBgType = 1;
+    public bool displayTileBgBorder;
+    public Color tileBorderColor = Color.white;
+    public int tileWidth = 80;
+    public int tileHeight = 80;
+
+    bool autoGenerateLevelData;
+
+    UIPanel _gamePanel;
+    UIPanel _backgroundPanel;
+    UIPanel _backgroundTilePanel;
+    UIPanel _background1Panel;
+    UIPanel _powerPanel;
+    GameObject _gameParticleObjs;
+
+    int row;
+    int colum;
+    int _currentWindowStartRow;
+    // The cube's type per cell (its colour for colour and power cubes), 0 for none, -2 while
+    // Switch's pieces travel.
+    int[,] _data;
+    GameObject[,] _cubeData;
+    // The board as this frame began.
+    GameCube[,] cubesScriptReflection;
+    int[,] cubesTypeReflection;
+    GameObject[,] _backgroundBlockObjs;
+    GameObject[,] _backgroundFrameColor;
+    Vector3 _orignalPosition;
+
+    int _gameState;
+    bool _gamePlaying;
+    bool gameInitFinished;
+    bool _viewWindowSlipping;
+    float _viewWindowY;
+    bool _pendingGameLose;
+    bool _pendingGameVictory;
+    bool victoryAnimingFlag;
+    bool _gamePendingV;
+    bool _pendingCheckFruitsMoveFlag;
+    bool _pendingCheckIfCanSwitch;
+    bool _waitingForNextStepFlag;
+    bool destroyingCubesFlag;
+    System.DateTime destroyingTime;
+    int matchCombo;
+    int scoreFactor;
+    int reinitTryTimes;
+    float _idleTime;
+    bool _hintShowing;
+
+    int _pressedCubeX = -1;
+    int _pressedCubeY = -1;
+    bool _switching;
+    bool _switchingPass;
+    int _switchingCount;
+    int _switchingCube1X;
+    int _switchingCube1Y;
+    int _switchingCube2X;
+    int _switchingCube2Y;
+
+    int diamondTipsFrameIndex;
+    int diamondTipsNum;
+    UISprite[] diamondTipsSprites;
+
+    ArrayList allPossibleMovesList = new ArrayList();
+    int loopTime;
+    int currentTestStage;
+    FileInfo testResultFileInfo;
+    FileInfo logResultFileInfo;
+    StreamWriter testResultWriter;
+    StreamWriter logResultWriter;
+    string outputLogBufferString = string.Empty;
+
     #region 执行一步前的判断 
 
     // 是否有可动的方块
@@ -244,6 +352,138 @@ public partial class GameEngine : MonoBehaviour {
         }
         return true;
     }
+    public static GameEngine GetInstance()
+    {
+        return _instance;
+    }
+
+    public int CurrentWindowStartRow
+    {
+        get { return _currentWindowStartRow; }
+    }
+
+    public Vector3 GetCubePosition(int xCo, int yCo)
+    {
+        return new Vector3(yCo * tileWidth, xCo * tileHeight, 0);
+    }
+
+    bool Splashing
+    {
+        get { return BackgroundSplashSprite.GetInstance().IsSplashing(); }
+    }
+
+    public bool InState(int state)
+    {
+        return _gameState == state;
+    }
+
+    public bool GameTimePlaying()
+    {
+        return _gamePlaying && _gameState == GAME_STATE_PLAYING;
+    }
+
+    public GameCube GetCubeScriptWithTarget(int xCo, int yCo)
+    {
+        if (xCo < 0 || xCo >= row || yCo < 0 || yCo >= colum || _cubeData[xCo, yCo] == null)
+        {
+            return null;
+        }
+        return _cubeData[xCo, yCo].GetComponent(typeof(GameCube)) as GameCube;
+    }
+
+    public bool HaveCubeWithTarget(int xCo, int yCo)
+    {
+        return GetCubeScriptWithTarget(xCo, yCo) != null;
+    }
+
+    public bool ISDestroying(int xCo, int yCo)
+    {
+        GameCube c = GetCubeScriptWithTarget(xCo, yCo);
+        return c != null && c.IsDestroying();
+    }
+
+    public bool IsCubeChained(int xCo, int yCo)
+    {
+        GameCube c = GetCubeScriptWithTarget(xCo, yCo);
+        return c != null && c.IsChained();
+    }
+
+    public bool IsCubeMushroom(int xCo, int yCo)
+    {
+        GameCube c = GetCubeScriptWithTarget(xCo, yCo);
+        return c != null && c.IsMushroomCube();
+    }
+
+    public bool IsCubeFoam(int xCo, int yCo)
+    {
+        GameCube c = GetCubeScriptWithTarget(xCo, yCo);
+        return c != null && c.IsFoamCube();
+    }
+
+    public bool IsCubeFoamFix(int xCo, int yCo)
+    {
+        GameCube c = GetCubeScriptWithTarget(xCo, yCo);
+        return c != null && c.IsFoamFixCube();
+    }
+
+    public bool IsCubeHat(int xCo, int yCo)
+    {
+        GameCube c = GetCubeScriptWithTarget(xCo, yCo);
+        return c != null && c.IsHatCube();
+    }
+
+    /// <summary>
+    /// How many cubes on the board pass the test.
+    /// </summary>
+    int CountCubes(System.Predicate<GameCube> test)
+    {
+        int num = 0;
+        for (int i = 0; i < row; i++)
+        {
+            for (int j = 0; j < colum; j++)
+            {
+                GameCube c = GetCubeScriptWithTarget(i, j);
+                if (c != null && test(c))
+                {
+                    num++;
+                }
+            }
+        }
+        return num;
+    }
+
+    public bool HaveMovingCubes()
+    {
+        return CountCubes(c => c.IsMoving()) > 0;
+    }
+
+    public bool HaveMuskMoving()
+    {
+        return CountCubes(c => c.IsMusked() && c.IsMoving()) > 0;
+    }
+
+    bool HaveDestroyingCubes()
+    {
+        return CountCubes(c => c.IsDestroying()) > 0;
+    }
+
+    public int GetBallNum()
+    {
+        return CountCubes(c => c.IsBallCube());
+    }
+
+    bool HaveFlyingBullets()
+    {
+        for (int i = 0; i < _gamePanel.transform.childCount; i++)
+        {
+            if (_gamePanel.transform.GetChild(i).GetComponent(typeof(CubePowerGenBulletScript)) != null)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
     #endregion
 
     // 边框精灵检查
@@ -656,6 +896,142 @@ public partial class GameEngine : MonoBehaviour {
             }
         }
     }
+    public void NotifyCubePress(int xCo, int yCo, GameCube cubeScript, Vector3 position)
+    {
+        _idleTime = 0;
+        if (_hintShowing)
+        {
+            GameHint.GetInstance().Hide();
+            _hintShowing = false;
+        }
+        _pressedCubeX = -1;
+        NotifyClickCube(xCo, yCo, cubeScript.gameObject);
+    }
+
+    /// <summary>
+    /// A drag from the pressed cell swaps it with its neighbour in that direction: 1 = x+1,
+    /// 2 = x-1, 3 = y-1, 4 = y+1.
+    /// </summary>
+    public void NotifyCubeDragged(int xCo, int yCo, int direction, GameObject cube)
+    {
+        if (xCo != _pressedCubeX || yCo != _pressedCubeY)
+        {
+            return;
+        }
+        // Ignored while pieces still move or clear.
+        if (!gameInitFinished || _switching || _pendingCheckFruitsMoveFlag || destroyingCubesFlag || HaveMovingCubes() || HaveDestroyingCubes())
+        {
+            return;
+        }
+        int toX = xCo;
+        int toY = yCo;
+        int border;
+        switch (direction)
+        {
+            case 1:
+                toX++;
+                border = 3;
+                break;
+            case 2:
+                toX--;
+                border = 4;
+                break;
+            case 3:
+                toY--;
+                border = 1;
+                break;
+            case 4:
+                toY++;
+                border = 2;
+                break;
+            default:
+                return;
+        }
+        if (xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + 9 || toX < _currentWindowStartRow || toX >= _currentWindowStartRow + 9)
+        {
+            return;
+        }
+        if (!IsMovableCube(xCo, yCo) || !IsMovableCube(toX, toY) || IsCubeChained(xCo, yCo) || IsCubeChained(toX, toY))
+        {
+            return;
+        }
+        if (CheckFrameBorder(xCo, yCo, border))
+        {
+            return;
+        }
+        Switch(toX, toY);
+    }
+
+    /// <summary>
+    /// Counts the pieces of a switch as they arrive. When both are in, the cells swap; a first trip
+    /// that makes a line is a move, else the pieces go back.
+    /// </summary>
+    public void NotifyCubeSwitchArrived()
+    {
+        _switchingCount++;
+        if (_switchingCount < 2)
+        {
+            return;
+        }
+        GameObject cube1 = _cubeData[_switchingCube1X, _switchingCube1Y];
+        _cubeData[_switchingCube1X, _switchingCube1Y] = _cubeData[_switchingCube2X, _switchingCube2Y];
+        _cubeData[_switchingCube2X, _switchingCube2Y] = cube1;
+        GameCube cubeScript1 = GetCubeScriptWithTarget(_switchingCube1X, _switchingCube1Y);
+        GameCube cubeScript2 = GetCubeScriptWithTarget(_switchingCube2X, _switchingCube2Y);
+        _data[_switchingCube1X, _switchingCube1Y] = cubeScript1.GetCubeType();
+        _data[_switchingCube2X, _switchingCube2Y] = cubeScript2.GetCubeType();
+        if (_switchingPass)
+        {
+            _switching = false;
+            return;
+        }
+        bool match1 = IsPossibleMove(_switchingCube1X, _switchingCube1Y, cubeScript1.GetCubeType(), cubeScript2);
+        bool match2 = IsPossibleMove(_switchingCube2X, _switchingCube2Y, cubeScript2.GetCubeType(), cubeScript1);
+        if (!match1 && !match2)
+        {
+            ReSwitch();
+            return;
+        }
+        _switching = false;
+        _pendingCheckFruitsMoveFlag = true;
+        StageManager.GetInstance().StageMoves--;
+        if (cubeScript1.IsPowerCube() && cubeScript2.IsPowerCube())
+        {
+            DestroyCube(_switchingCube1X, _switchingCube1Y);
+            DestroyCube(_switchingCube2X, _switchingCube2Y);
+        }
+        else if (cubeScript1.IsPowerSuperBomb() || cubeScript2.IsPowerSuperBomb())
+        {
+            GameCube superScript = cubeScript1.IsPowerSuperBomb() ? cubeScript1 : cubeScript2;
+            GameCube colourScript = cubeScript1.IsPowerSuperBomb() ? cubeScript2 : cubeScript1;
+            // The super power is spent on its partner's colour.
+            superScript.SetPowerType(0);
+            DestroyCube(superScript.GetCOX(), superScript.GetCOY());
+            InvokeCubePowerAt(colourScript.GetCOX(), colourScript.GetCOY(), GameCube.POWER_TYPE_SUPER_POWER, colourScript.GetCubeType());
+        }
+        else
+        {
+            if (match1)
+            {
+                ClearGroup(_switchingCube1X, _switchingCube1Y);
+            }
+            if (match2)
+            {
+                ClearGroup(_switchingCube2X, _switchingCube2Y);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A swapped cell that makes a line clears its whole group.
+    /// </summary>
+    void ClearGroup(int xCo, int yCo)
+    {
+        ClearSelection();
+        int num = CheckCanEliminate(xCo, yCo, _data[xCo, yCo]);
+        DoElimination(num, GetCubeScriptWithTarget(xCo, yCo));
+    }
+
     #endregion
 
     #region Switching
@@ -1233,6 +1609,538 @@ public partial class GameEngine : MonoBehaviour {
             }
         }
     }
+    void Awake()
+    {
+        _instance = this;
+    }
+
+    void Start()
+    {
+        _gamePanel = transform.Find("GamePanel").GetComponent(typeof(UIPanel)) as UIPanel;
+        _backgroundPanel = transform.Find("BackgroundPanel").GetComponent(typeof(UIPanel)) as UIPanel;
+        _backgroundTilePanel = transform.Find("BackgroundTilePanel").GetComponent(typeof(UIPanel)) as UIPanel;
+        _background1Panel = transform.Find("Background1Panel").GetComponent(typeof(UIPanel)) as UIPanel;
+        _powerPanel = transform.Find("PowerPanel").GetComponent(typeof(UIPanel)) as UIPanel;
+        // The victory particles go to the game view.
+        _gameParticleObjs = GameView.GetInstance().gameObject;
+    }
+
+    void Update()
+    {
+        if (!_gamePlaying)
+        {
+            return;
+        }
+        for (int i = 0; i < row; i++)
+        {
+            for (int j = 0; j < colum; j++)
+            {
+                cubesScriptReflection[i, j] = GetCubeScriptWithTarget(i, j);
+                cubesTypeReflection[i, j] = _data[i, j];
+            }
+        }
+        UpdateGameDiamondTipsShadow();
+        if (_viewWindowSlipping)
+        {
+            SlideViewWindow();
+            return;
+        }
+        if (!gameInitFinished || _pendingGameLose || _pendingGameVictory)
+        {
+            return;
+        }
+        if (_switching || destroyingCubesFlag || HaveMovingCubes() || HaveDestroyingCubes())
+        {
+            _idleTime = 0;
+            return;
+        }
+        // The board is still: fill it, clear the runs that stand, collect the diamonds.
+        if (FallCubes() || ClearMatchedRuns() || CollectDiamonds())
+        {
+            _pendingCheckFruitsMoveFlag = true;
+            _idleTime = 0;
+            return;
+        }
+        if (_pendingCheckFruitsMoveFlag)
+        {
+            _pendingCheckFruitsMoveFlag = false;
+            CheckMoveEnd();
+        }
+        else if (!AutoTest)
+        {
+            UpdateIdleHint();
+        }
+    }
+
+    /// <summary>
+    /// Lays the stage that StageManager holds and starts play.
+    /// </summary>
+    public void GameStart()
+    {
+        StageManager stage = StageManager.GetInstance();
+        _gameState = GAME_STATE_INIT;
+        gameInitFinished = false;
+        _pendingGameLose = false;
+        _pendingGameVictory = false;
+        victoryAnimingFlag = false;
+        _pendingCheckFruitsMoveFlag = false;
+        _pendingCheckIfCanSwitch = false;
+        _switching = false;
+        destroyingCubesFlag = false;
+        _hintShowing = false;
+        _idleTime = 0;
+        _pressedCubeX = -1;
+        matchCombo = 0;
+        scoreFactor = 0;
+        reinitTryTimes = 0;
+        row = stage.GetRowNum();
+        colum = stage.GetColumNum();
+        _currentWindowStartRow = stage.GetStartRow();
+        _data = new int[row, colum];
+        _cubeData = new GameObject[row, colum];
+        cubesScriptReflection = new GameCube[row, colum];
+        cubesTypeReflection = new int[row, colum];
+        _backgroundBlockObjs = new GameObject[row, colum];
+        _backgroundFrameColor = new GameObject[row, colum];
+        // Fixed cubes first, so that the random ones can avoid lines with them.
+        for (int i = 0; i < row; i++)
+        {
+            for (int j = 0; j < colum; j++)
+            {
+                if (stage.GetCubeType(i, j) > 0)
+                {
+                    CreateCube(i, j, stage.GetCubeType(i, j), stage.GetCubeColour(i, j), stage.GetCubePower(i, j), stage.GetCubeCovers(i, j));
+                }
+            }
+        }
+        for (int i = 0; i < row; i++)
+        {
+            for (int j = 0; j < colum; j++)
+            {
+                if (stage.GetCubeType(i, j) == 0)
+                {
+                    int colour = RollColour(i, j);
+                    CreateCube(i, j, colour, colour, 0, "");
+                }
+            }
+        }
+        _background1Panel.gameObject.SetActive(true);
+        _backgroundTilePanel.gameObject.SetActive(true);
+        GenerateGameTileBackground();
+        GamePostInit();
+        for (int i = 0; i < row; i++)
+        {
+            for (int j = 0; j < colum; j++)
+            {
+                if (stage.BackgroundFrameColor(i, j))
+                {
+                    GameObject frame = Instantiate(cubeBackgroundPrefab) as GameObject;
+                    frame.transform.parent = _backgroundPanel.transform;
+                    frame.transform.localScale = new Vector3(tileWidth, tileHeight, 1);
+                    frame.transform.localPosition = GetCubePosition(i, j);
+                    frame.name = "FrameColor";
+                    UISprite sprite = frame.GetComponent(typeof(UISprite)) as UISprite;
+                    sprite.spriteName = "FrameColor";
+                    _backgroundFrameColor[i, j] = frame;
+                }
+            }
+        }
+        GenerateGameDiamondTipsShadow();
+        _gamePlaying = true;
+        if (stage.IsTrainingStage())
+        {
+            MessageWindow.GetInstance().ShowTrainingBanner();
+        }
+        else
+        {
+            CheckStartupViewWindowMove();
+        }
+    }
+
+    public void GameDestroy()
+    {
+        _gamePlaying = false;
+        gameInitFinished = false;
+        for (int i = 0; i < row; i++)
+        {
+            for (int j = 0; j < colum; j++)
+            {
+                if (_cubeData[i, j] != null)
+                {
+                    Destroy(_cubeData[i, j]);
+                }
+                _cubeData[i, j] = null;
+                _data[i, j] = 0;
+            }
+        }
+        DestroyGameBackground();
+        HideGameBackgroundParticle();
+        GameHint.GetInstance().Hide();
+        _hintShowing = false;
+    }
+
+    /// <summary>
+    /// Waits while the training banner shows; then the view slides from the board's top down to
+    /// the play window, and play begins.
+    /// </summary>
+    public void CheckStartupViewWindowMove()
+    {
+        if (MessageWindow.GetInstance().IsShowTrainingBanner())
+        {
+            return;
+        }
+        _viewWindowY = -(row - 9) * tileHeight;
+        _viewWindowSlipping = true;
+        SlideViewWindow();
+    }
+
+    void SlideViewWindow()
+    {
+        float target = -_currentWindowStartRow * tileHeight;
+        _viewWindowY = row <= 9 ? target : System.Math.Min(_viewWindowY + VIEW_WINDOW_SLIDE_SPEED * Time.deltaTime, target);
+        SetViewWindowByY(_viewWindowY);
+        if (_viewWindowY >= target)
+        {
+            _viewWindowSlipping = false;
+            gameInitFinished = true;
+            _gameState = GAME_STATE_PLAYING;
+            _pendingCheckFruitsMoveFlag = true;
+        }
+    }
+
+    GameCube CreateCube(int xCo, int yCo, int type, int colour, int power, string covers)
+    {
+        GameObject cube = Instantiate(cubePrefab) as GameObject;
+        cube.transform.parent = _gamePanel.transform;
+        cube.transform.localPosition = GetCubePosition(xCo, yCo);
+        cube.transform.localScale = new Vector3(tileWidth, tileHeight, 1);
+        GameCube cubeScript = cube.GetComponent(typeof(GameCube)) as GameCube;
+        cubeScript.SetCube(type, colour, power, covers);
+        cubeScript.SetGameCoordinate(xCo, yCo);
+        _cubeData[xCo, yCo] = cube;
+        _data[xCo, yCo] = type;
+        return cubeScript;
+    }
+
+    /// <summary>
+    /// A random colour that makes no line of three at this cell with the cubes laid so far.
+    /// </summary>
+    int RollColour(int xCo, int yCo)
+    {
+        int colours = StageManager.GetInstance().GetColourNum();
+        int colour = Random.Range(1, colours + 1);
+        for (int tries = 0; tries < 20 && MakesLine(xCo, yCo, colour); tries++)
+        {
+            colour = Random.Range(1, colours + 1);
+        }
+        return colour;
+    }
+
+    bool MakesLine(int xCo, int yCo, int type)
+    {
+        return RunLength(xCo, yCo, 1, 0, type) + RunLength(xCo, yCo, -1, 0, type) >= 2
+            || RunLength(xCo, yCo, 0, 1, type) + RunLength(xCo, yCo, 0, -1, type) >= 2;
+    }
+
+    int RunLength(int xCo, int yCo, int dx, int dy, int type)
+    {
+        int num = 0;
+        for (int i = xCo + dx, j = yCo + dy; i >= 0 && i < row && j >= 0 && j < colum && _data[i, j] == type; i += dx, j += dy)
+        {
+            num++;
+        }
+        return num;
+    }
+
+    /// <summary>
+    /// Gives every plain colour cube a new colour, when no move is left.
+    /// </summary>
+    void ReRollColours()
+    {
+        for (int pass = 0; pass < 2; pass++)
+        {
+            for (int i = 0; i < row; i++)
+            {
+                for (int j = 0; j < colum; j++)
+                {
+                    GameCube c = GetCubeScriptWithTarget(i, j);
+                    if (c == null || c.IsNonClickableCube() || c.IsPowerCube() || c.IsChained())
+                    {
+                        continue;
+                    }
+                    if (pass == 0)
+                    {
+                        _data[i, j] = 0;
+                    }
+                    else
+                    {
+                        int colour = RollColour(i, j);
+                        c.SetCube(colour, colour, 0, "");
+                        _data[i, j] = colour;
+                    }
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Cubes fall into the empty playable cells below them, through blanks but not walls; new
+    /// random cubes enter at the top row. True when anything started to move.
+    /// </summary>
+    bool FallCubes()
+    {
+        StageManager stage = StageManager.GetInstance();
+        bool moved = false;
+        for (int j = 0; j < colum; j++)
+        {
+            int entering = 0;
+            for (int i = 0; i < row; i++)
+            {
+                if (_cubeData[i, j] != null || stage.BackgroundWallSingle(i, j) || stage.BackgroundSun(i, j) || stage.BackgroundBlockBlankNoCube(i, j))
+                {
+                    continue;
+                }
+                int k = i + 1;
+                while (k < row && _cubeData[k, j] == null && !stage.BackgroundBlockWall(k, j))
+                {
+                    k++;
+                }
+                GameCube cubeScript;
+                if (k < row)
+                {
+                    if (!IsFallableCube(k, j))
+                    {
+                        continue;
+                    }
+                    _cubeData[i, j] = _cubeData[k, j];
+                    _data[i, j] = _data[k, j];
+                    _cubeData[k, j] = null;
+                    _data[k, j] = 0;
+                    cubeScript = GetCubeScriptWithTarget(i, j);
+                    cubeScript.SetGameCoordinate(i, j);
+                }
+                else
+                {
+                    int colour = Random.Range(1, StageManager.GetInstance().GetColourNum() + 1);
+                    cubeScript = CreateCube(i, j, colour, colour, 0, "");
+                    cubeScript.transform.localPosition = GetCubePosition(row + entering, j);
+                    entering++;
+                }
+                cubeScript.StartMoveFall();
+                moved = true;
+            }
+        }
+        return moved;
+    }
+
+    /// <summary>
+    /// Each run of three or more in the window clears through DestroyCubeByMatch on each of its
+    /// cells. True when a run was found.
+    /// </summary>
+    bool ClearMatchedRuns()
+    {
+        bool[,] rowRun = new bool[row, colum];
+        bool[,] columRun = new bool[row, colum];
+        bool found = false;
+        int windowEnd = System.Math.Min(row, _currentWindowStartRow + 9);
+        for (int i = _currentWindowStartRow; i < windowEnd; i++)
+        {
+            for (int j = 0; j < colum; j++)
+            {
+                int type = _data[i, j];
+                if (type < 1 || type > (int)GameWorld.CubeType.CUBE_7 || !IsCubeOfType(i, j, type))
+                {
+                    continue;
+                }
+                int n = 1;
+                while (IsCubeOfType(i, j + n, type))
+                {
+                    n++;
+                }
+                for (int k = 0; n >= 3 && !IsCubeOfType(i, j - 1, type) && k < n; k++)
+                {
+                    rowRun[i, j + k] = true;
+                    found = true;
+                }
+                n = 1;
+                while (i + n < windowEnd && IsCubeOfType(i + n, j, type))
+                {
+                    n++;
+                }
+                for (int k = 0; n >= 3 && (i == _currentWindowStartRow || !IsCubeOfType(i - 1, j, type)) && k < n; k++)
+                {
+                    columRun[i + k, j] = true;
+                    found = true;
+                }
+            }
+        }
+        if (!found)
+        {
+            return false;
+        }
+        matchCombo++;
+        scoreFactor = matchCombo;
+        for (int i = _currentWindowStartRow; i < windowEnd; i++)
+        {
+            for (int j = 0; j < colum; j++)
+            {
+                if (rowRun[i, j])
+                {
+                    DestroyCubeByMatch(i, j, 0, null, true);
+                }
+                if (columRun[i, j])
+                {
+                    DestroyCubeByMatch(i, j, 0, null, false);
+                }
+            }
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Diamonds that reach the bottom row are collected.
+    /// </summary>
+    bool CollectDiamonds()
+    {
+        bool found = false;
+        int bottom = StageManager.GetInstance().GetBottomRow();
+        for (int j = 0; j < colum; j++)
+        {
+            GameCube c = GetCubeScriptWithTarget(bottom, j);
+            if (c != null && c.IsDiamondCube())
+            {
+                c.DestroyMeNormal(0);
+                found = true;
+            }
+        }
+        return found;
+    }
+
+    /// <summary>
+    /// The end of a move, once the board is still: victory, out of moves, or a check that a move
+    /// is left.
+    /// </summary>
+    void CheckMoveEnd()
+    {
+        if (StageManager.GetInstance().IsAllGatherFinished())
+        {
+            _pendingGameVictory = true;
+            victoryAnimingFlag = true;
+            ShowGameBackgroundParticle();
+            MessageWindow.GetInstance().ShowVictoryWindow();
+            return;
+        }
+        if (StageManager.GetInstance().StageMoves <= 0)
+        {
+            _pendingGameLose = true;
+            MessageWindow.GetInstance().ShowOutMovesWindow();
+            return;
+        }
+        _pendingCheckIfCanSwitch = true;
+        GetAllPossibleMoves();
+        while (allPossibleMovesList.Count == 0 && reinitTryTimes < REINIT_TRY_TIMES_MAX)
+        {
+            reinitTryTimes++;
+            ReRollColours();
+            GetAllPossibleMoves();
+        }
+        UpdateAllCubesPowerTips();
+        _pendingCheckIfCanSwitch = false;
+        if (AutoTest)
+        {
+            StartCoroutine(WaitForNextStep());
+        }
+    }
+
+    /// <summary>
+    /// After HINT_IDLE_TIME seconds untouched, the hint shows the first possible move.
+    /// </summary>
+    void UpdateIdleHint()
+    {
+        if (_hintShowing)
+        {
+            return;
+        }
+        _idleTime += Time.deltaTime;
+        if (_idleTime < HINT_IDLE_TIME)
+        {
+            return;
+        }
+        _idleTime = 0;
+        GetAllPossibleMoves();
+        if (allPossibleMovesList.Count > 0)
+        {
+            MoveOV move = allPossibleMovesList[0] as MoveOV;
+            int x1 = move.Cube1Script.GetCOX();
+            int y1 = move.Cube1Script.GetCOY();
+            GameHint.GetInstance().Show(new int[] { x1, y1, move.Cube2Script.GetCOX(), move.Cube2Script.GetCOY(), x1, y1 });
+            _hintShowing = true;
+        }
+    }
+
+    /// <summary>
+    /// Clears outward from a run's end, in direction d (as a drag's), to the window's edge.
+    /// </summary>
+    void InvokeKingPowerPieceAt(int xCo, int yCo, int direction)
+    {
+        int dx = direction == 1 ? 1 : (direction == 2 ? -1 : 0);
+        int dy = direction == 4 ? 1 : (direction == 3 ? -1 : 0);
+        for (int i = xCo + dx, j = yCo + dy; i >= _currentWindowStartRow && i < _currentWindowStartRow + 9 && j >= 0 && j < colum; i += dx, j += dy)
+        {
+            DestroyCube(i, j);
+        }
+    }
+
+    /// <summary>
+    /// A power fires: ROW clears its row, COLUM its column, WRAP the 3x3 around it, RANDOM a row or
+    /// a column, SUPER_POWER every cube of the colour.
+    /// </summary>
+    public void InvokeCubePowerAt(int xCo, int yCo, int powerType, int colour)
+    {
+        if (powerType == GameCube.POWER_TYPE_RANDOM)
+        {
+            powerType = Random.Range(GameCube.POWER_TYPE_ROW, GameCube.POWER_TYPE_COLUM + 1);
+        }
+        for (int i = 0; i < row; i++)
+        {
+            for (int j = 0; j < colum; j++)
+            {
+                if ((powerType == GameCube.POWER_TYPE_ROW && i == xCo)
+                    || (powerType == GameCube.POWER_TYPE_COLUM && j == yCo)
+                    || (powerType == GameCube.POWER_TYPE_WRAP && System.Math.Abs(i - xCo) <= 1 && System.Math.Abs(j - yCo) <= 1)
+                    || (powerType == GameCube.POWER_TYPE_SUPER_POWER && _data[i, j] == colour))
+                {
+                    DestroyCube(i, j);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// A destroyed cube leaves the board.
+    /// </summary>
+    public void RemoveCube(GameCube cubeScript)
+    {
+        if (GetCubeScriptWithTarget(cubeScript.GetCOX(), cubeScript.GetCOY()) == cubeScript)
+        {
+            _cubeData[cubeScript.GetCOX(), cubeScript.GetCOY()] = null;
+            _data[cubeScript.GetCOX(), cubeScript.GetCOY()] = 0;
+        }
+    }
+
+    /// <summary>
+    /// Keeps destroyingCubesFlag up until no cube is being destroyed and no bullet flies.
+    /// </summary>
+    IEnumerator DestroyingCubesStopCo()
+    {
+        destroyingCubesFlag = true;
+        while (HaveDestroyingCubes() || HaveFlyingBullets())
+        {
+            yield return null;
+        }
+        destroyingCubesFlag = false;
+    }
+
     #endregion
 
 }

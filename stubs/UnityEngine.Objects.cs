@@ -171,19 +171,28 @@ namespace UnityEngine
 			}
 		}
 
+		static readonly Dictionary<(Type, string, int), MethodInfo> _methods = new Dictionary<(Type, string, int), MethodInfo>();
+
+		// Calls the named method, private ones too, if this behaviour has it.
 		internal void Call(string methodName, object arg = null)
 		{
-			for (Type t = GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			int argc = arg == null ? 0 : 1;
+			var key = (GetType(), methodName, argc);
+			if (!_methods.TryGetValue(key, out MethodInfo method))
 			{
-				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				for (Type t = GetType(); method == null && t != typeof(MonoBehaviour); t = t.BaseType)
 				{
-					if (m.Name == methodName && m.GetParameters().Length == (arg == null ? 0 : 1))
+					foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						m.Invoke(this, arg == null ? null : new object[] { arg });
-						return;
+						if (m.Name == methodName && m.GetParameters().Length == argc)
+						{
+							method = m;
+						}
 					}
 				}
+				_methods[key] = method;
 			}
+			method?.Invoke(this, argc == 0 ? null : new object[] { arg });
 		}
 
 		internal void Wake()
