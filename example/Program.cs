@@ -62,6 +62,25 @@ public static class Program
 			}
 			Console.WriteLine(line);
 		}
+		// The power cubes and the power tips that show.
+		string powers = "";
+		string tips = "";
+		for (int x = 0; x < stage.GetRowNum(); x++)
+		{
+			for (int y = 0; y < stage.GetColumNum(); y++)
+			{
+				GameCube cube = GameEngine.GetInstance().GetCubeScriptWithTarget(x, y);
+				if (cube != null && cube.IsPowerCube())
+				{
+					powers += " " + x + "," + y + ":" + cube.GetPowerType();
+				}
+				if (cube != null && cube.PowerTipsType > 0)
+				{
+					tips += " " + x + "," + y + ":" + cube.PowerTipsType;
+				}
+			}
+		}
+		Console.WriteLine("powers" + powers + "; tips" + tips);
 		string gathers = "";
 		for (int i = 1; i <= 4 && stage.GetGatherTarget(i) > 0; i++)
 		{

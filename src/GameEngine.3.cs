@@ -1139,15 +1139,15 @@ public partial class GameEngine : MonoBehaviour {
 				}
 			}
 			break;
-		case (int)CubePowerType.CUBE_POWER_TYPE_BOMB_COLUM:
-			// The column bomb marks every cell sharing xCo; the row bomb below marks every cell
+		case (int)CubePowerType.CUBE_POWER_TYPE_BOMB_ROW:
+			// The row bomb marks every cell sharing xCo; the column bomb below marks every cell
 			// sharing yCo.
 			for (int j = 0; j < totalColum; j++)
 			{
 				DestroySingleCube(xCo, j, ref destroyFlag, totalRow, totalColum);
 			}
 			break;
-		case (int)CubePowerType.CUBE_POWER_TYPE_BOMB_ROW:
+		case (int)CubePowerType.CUBE_POWER_TYPE_BOMB_COLUM:
 			for (int i = 0; i < totalRow; i++)
 			{
 				DestroySingleCube(i, yCo, ref destroyFlag, totalRow, totalColum);

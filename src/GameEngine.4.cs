@@ -293,11 +293,11 @@ public partial class GameEngine : MonoBehaviour
 						lowY = c1coy;
 						highY = c2coy;
 					}
-					// The upper bound is exclusive. For adjacent cells at x 3 and 4 the loop
-					// covers x 2 to 4, so the area is not symmetric around the pair.
-					for(int i=(lowX-1);i<(highX+1);i++)
+					// The area reaches one cell past the pair on every side: for adjacent cells at
+					// x 3 and 4 the loop covers x 2 to 5.
+					for(int i=(lowX-1);i<=(highX+1);i++)
 					{
-						for(int j=(lowY-1);j<(highY+1);j++)
+						for(int j=(lowY-1);j<=(highY+1);j++)
 						{
 							if(i >= 0 && i < selectedWindowRow && j >= 0 && j < cubeLineNum)
 							{
@@ -432,11 +432,10 @@ public partial class GameEngine : MonoBehaviour
 					moveOV.Score+=UnityEngine.Random.Range(100,320);
 					if(cube1Script.GetPowerType()==GameCube.POWER_TYPE_WRAP)
 					{
-						// The exclusive upper bound makes this a 2x2 block from (x-1,y-1) to
-						// (x,y), not a full 3x3 area.
-						for(int i=(c1cox-1);i<(c1cox+1);i++)
+						// The 3x3 area around the bomb.
+						for(int i=(c1cox-1);i<=(c1cox+1);i++)
 						{
-							for(int j=(c1coy-1);j<(c1coy+1);j++)
+							for(int j=(c1coy-1);j<=(c1coy+1);j++)
 							{
 								if(i >= 0 && i < selectedWindowRow && j >= 0 && j < cubeLineNum)
 								{
@@ -447,9 +446,9 @@ public partial class GameEngine : MonoBehaviour
 					}
 					if(cube2Script.GetPowerType()==GameCube.POWER_TYPE_WRAP)
 					{
-						for(int i=(c2cox-1);i<(c2cox+1);i++)
+						for(int i=(c2cox-1);i<=(c2cox+1);i++)
 						{
-							for(int j=(c2coy-1);j<(c2coy+1);j++)
+							for(int j=(c2coy-1);j<=(c2coy+1);j++)
 							{
 								if(i >= 0 && i < selectedWindowRow && j >= 0 && j < cubeLineNum)
 								{

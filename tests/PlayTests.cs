@@ -16,7 +16,7 @@ public class PlayTests
 	}
 
 	// Picks the stage as the program does, clicks the training banner away and lets it settle.
-	static void Start(int stage)
+	internal static void Start(int stage)
 	{
 		UnityEngine.Random.InitState(1);
 		Player.PickStage(stage);
