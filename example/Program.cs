@@ -1,5 +1,6 @@
 // The start: one job a run, printing what the game shows.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class Program
@@ -27,6 +28,7 @@ public static class Program
 			Player.Click(MessageWindow.GetInstance().trainingBanner.transform.Find("Blank").gameObject);
 		}
 		Player.Frames(Player.SETTLE_FRAMES);
+		PrintLaid();
 		PrintState();
 		foreach (string step in steps)
 		{
@@ -47,6 +49,42 @@ public static class Program
 			PrintState();
 		}
 		return 0;
+	}
+
+	// What the board display laid, counted from the panels' children, and the window's clip.
+	static void PrintLaid()
+	{
+		Transform engine = GameEngine.GetInstance().transform;
+		int tiles = 0, borders = 0, shadows = 0, mud = 0;
+		foreach (Transform t in Children(engine.Find("BackgroundTilePanel")))
+		{
+			string sprite = t.GetComponent<UISprite>().spriteName;
+			if (t.name == "GameBoarder") borders++;
+			else if (sprite.EndsWith("Shadow")) shadows++;
+			else if (sprite.StartsWith("tileBg")) tiles++;
+		}
+		StageManager stage = StageManager.GetInstance();
+		for (int x = 0; x < stage.GetRowNum(); x++)
+		{
+			for (int y = 0; y < stage.GetColumNum(); y++)
+			{
+				mud += stage.GetBackgroundMud(x, y) > 0 ? 1 : 0;
+			}
+		}
+		int frames = Children(engine.Find("BackgroundPanel")).FindAll(t => t.name == "FrameColor").Count;
+		int tips = Children(engine.Find("PowerPanel")).FindAll(t => t.name == "DiamondTips").Count;
+		Vector4 clip = engine.Find("GamePanel").GetComponent<UIPanel>().clipRange;
+		Console.WriteLine("laid: " + tiles + " tiles, " + borders + " border strips, " + shadows + " shadows, " + mud + " mud, " + frames + " frame colours, " + tips + " diamond tips; clip " + clip.x + "," + clip.y + " " + clip.z + "x" + clip.w);
+	}
+
+	static List<Transform> Children(Transform parent)
+	{
+		List<Transform> list = new List<Transform>();
+		for (int i = 0; i < parent.childCount; i++)
+		{
+			list.Add(parent.GetChild(i));
+		}
+		return list;
 	}
 
 	// The board (GetCubeType per cell, top row first), then moves, gathers, score and window.
