@@ -45,6 +45,14 @@ public static class Player
 		return true;
 	}
 
+	// A touch on the cube at (x, y) and its release.
+	public static void Press(int x, int y)
+	{
+		GameObject cube = GameEngine.GetInstance().GetCubeScriptWithTarget(x, y).gameObject;
+		cube.SendMessage("OnPress", true);
+		cube.SendMessage("OnPress", false);
+	}
+
 	public static string ShowingWindow()
 	{
 		MessageWindow m = MessageWindow.GetInstance();

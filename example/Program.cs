@@ -12,8 +12,12 @@ public static class Program
 		{
 			case "play":
 				return Play(int.Parse(args[1]), args[2..]);
+			case "hint":
+				return Hint(int.Parse(args[1]));
+			case "settings":
+				return Settings();
 			default:
-				Console.WriteLine("usage: play STAGE [x,y,d ...] [giveup]");
+				Console.WriteLine("usage: play STAGE [x,y,d ...] [giveup] | hint STAGE | settings");
 				return 2;
 		}
 	}
@@ -46,6 +50,67 @@ public static class Program
 			Player.Frames(Player.SETTLE_FRAMES);
 			PrintState();
 		}
+		return 0;
+	}
+
+	// Waits untouched until the hint shows, prints each cube its marker reaches for 3 s, then presses a cube.
+	static int Hint(int stage)
+	{
+		Player.PickStage(stage);
+		if (MessageWindow.GetInstance().trainingBanner.activeSelf)
+		{
+			Player.Click(MessageWindow.GetInstance().trainingBanner.transform.Find("Blank").gameObject);
+		}
+		GameHint hint = GameHint.GetInstance();
+		UISprite sprite = hint.GetComponent<UISprite>();
+		int frames = 0;
+		while (sprite.alpha == 0 && frames < 1000)
+		{
+			Player.Frames(1);
+			frames++;
+		}
+		if (sprite.alpha == 0)
+		{
+			Console.WriteLine("no hint");
+			return 1;
+		}
+		Console.WriteLine("hint shows after " + frames * Time.deltaTime + " s untouched");
+		string last = "";
+		int pressX = -1, pressY = 0;
+		for (int i = 0; i < 150; i++)
+		{
+			Vector3 p = hint.transform.localPosition;
+			int x = (int)(p.y / 80), y = (int)(p.x / 80);
+			string at = "marker at " + p + ", cube " + x + "," + y;
+			if (GameEngine.GetInstance().GetCubePosition(x, y) == p && at != last)
+			{
+				Console.WriteLine(at);
+				last = at;
+				if (pressX < 0)
+				{
+					pressX = x;
+					pressY = y;
+				}
+			}
+			Player.Frames(1);
+		}
+		Player.Press(pressX, pressY);
+		Console.WriteLine("> press " + pressX + "," + pressY + ": hint alpha " + sprite.alpha);
+		return 0;
+	}
+
+	// Shows the settings window, prints its Facebook button's label, clicks it and prints the clip played.
+	static int Settings()
+	{
+		Scene.Build();
+		Player.Frames(1);
+		GameObject window = MessageWindow.GetInstance().transform.parent.Find("SettingsWindow").gameObject;
+		window.SetActive(true);
+		Player.Frames(1);
+		GameObject button = window.transform.Find("FacebookButton").gameObject;
+		Console.WriteLine("facebook button: " + button.GetComponent<JMSettingFacebookConnectButton>()._buttonLabel.text);
+		Player.Click(button);
+		Console.WriteLine("> click: clip " + MusicManager.GetInstance().channels[0].clip.name);
 		return 0;
 	}
 
