@@ -53,8 +53,8 @@ public class HintTests
 		Player.PickStage(1);
 		int moves = StageManager.GetInstance().StageMoves;
 		Player.Frames(Player.SETTLE_FRAMES);
-		// With seed 1, 0,4 up is stage 1's first possible move.
-		Player.Drag(0, 4, 1);
+		// 1,2,2 is the line that stage 1 pins.
+		Player.Drag(1, 2, 2);
 		Player.Frames(Player.SETTLE_FRAMES);
 		Assert.False(GameEngine.GetInstance().GameTimePlaying());
 		Assert.Equal(moves, StageManager.GetInstance().StageMoves);
@@ -62,7 +62,7 @@ public class HintTests
 		Assert.Equal("none", Player.ShowingWindow());
 		Player.Frames(1);
 		Assert.True(GameEngine.GetInstance().GameTimePlaying());
-		Player.Drag(0, 4, 1);
+		Player.Drag(1, 2, 2);
 		Player.Frames(Player.SETTLE_FRAMES);
 		Assert.Equal(moves - 1, StageManager.GetInstance().StageMoves);
 	}
