@@ -942,7 +942,7 @@ public partial class GameEngine : MonoBehaviour
 			logResultWriter.WriteLine(outputLogBufferString);
 			logResultWriter.Close();
 			logResultWriter.Dispose();
-			outputLogBufferString = string.Empty;
+			outputLogBufferString = s + '\n';
 		}
 		else
 		{
@@ -1077,11 +1077,10 @@ public partial class GameEngine : MonoBehaviour
 		if(AutoTest)
 		{
 			loopTime++;
-			// Each level is played in up to 10 loops before the next level starts. The reset to 0
-			// makes later levels run 11 loops, numbered 0 to 10.
+			// Each level is played in 10 loops, numbered 1 to 10, before the next level starts.
 			if(loopTime > 10)
 			{
-				loopTime = 0;
+				loopTime = 1;
 				currentTestStage++;
 			}
 			UserManager.GetInstance().Stage = currentTestStage;
@@ -1103,7 +1102,7 @@ public partial class GameEngine : MonoBehaviour
 			loopTime++;
 			if(loopTime > 10)
 			{
-				loopTime = 0;
+				loopTime = 1;
 				currentTestStage++;
 			}
 			UserManager.GetInstance().Stage = currentTestStage;
@@ -1124,7 +1123,7 @@ public partial class GameEngine : MonoBehaviour
 			loopTime++;
 			if(loopTime > 10)
 			{
-				loopTime = 0;
+				loopTime = 1;
 				currentTestStage++;
 			}
 			UserManager.GetInstance().Stage = currentTestStage;

@@ -1441,7 +1441,9 @@ public partial class GameEngine : MonoBehaviour {
         {
             return false;
         }
-        return _data[xCo, yCo] == type || cubesScriptReflection[xCo, yCo].IsBombOfCubeType(type);
+        // _data alone: a power cube keeps its colour there, and GetAllPossibleMoves writes the
+        // swapped type into a cell whose reflection still holds the cube moved out.
+        return _data[xCo, yCo] == type;
     }
 
     bool IsTrappedCube(int xCo, int yCo)
