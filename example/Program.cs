@@ -1,5 +1,6 @@
 // The start: one job a run, printing what the game shows.
 using System;
+using System.IO;
 using UnityEngine;
 
 public static class Program
@@ -12,8 +13,10 @@ public static class Program
 		{
 			case "play":
 				return Play(int.Parse(args[1]), args[2..]);
+			case "autotest":
+				return AutoTest(int.Parse(args[1]), int.Parse(args[2]));
 			default:
-				Console.WriteLine("usage: play STAGE [x,y,d ...] [giveup]");
+				Console.WriteLine("usage: play STAGE [x,y,d ...] [giveup] | autotest START END");
 				return 2;
 		}
 	}
@@ -46,6 +49,18 @@ public static class Program
 			Player.Frames(Player.SETTLE_FRAMES);
 			PrintState();
 		}
+		return 0;
+	}
+
+	// The splash starts the game's own test loop; nothing in the game stops it, so the host does.
+	static int AutoTest(int start, int end)
+	{
+		Scene.Build(true, start, end);
+		while (UserManager.GetInstance().Stage <= end)
+		{
+			PlayerLoop.Step();
+		}
+		Console.Write(File.ReadAllText(Application.dataPath + "//AutoTestResult.txt"));
 		return 0;
 	}
 

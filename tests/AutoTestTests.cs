@@ -1,0 +1,39 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+public class AutoTestTests
+{
+	// Stage 3 with this seed once stalled on a move that the scan listed and the swap refused.
+	[Fact]
+	public void AutoTestPlaysTheStageTenTimes()
+	{
+		string folder = Directory.GetCurrentDirectory();
+		string temp = Directory.CreateTempSubdirectory().FullName;
+		Directory.SetCurrentDirectory(temp);
+		try
+		{
+			UnityEngine.Random.InitState(1);
+			Scene.Build(true, 3, 3);
+			for (int i = 0; i < 30000 && UserManager.GetInstance().Stage <= 3; i++)
+			{
+				PlayerLoop.Step();
+			}
+			Assert.Equal(4, UserManager.GetInstance().Stage);
+			string result = File.ReadAllText(Path.Combine(temp, "AutoTestResult.txt"));
+			string[] levels = Regex.Matches(result, @"Start Test Level \[(\d+)\]").Select(m => m.Groups[1].Value).ToArray();
+			string[] loops = Regex.Matches(result, @"Start Test Loop \[(\d+)\]").Select(m => m.Groups[1].Value).ToArray();
+			// Ten loops of stage 3, then the run stops as stage 4's first loop starts.
+			Assert.Equal(Enumerable.Repeat("3", 10).Append("4"), levels);
+			Assert.Equal(Enumerable.Range(1, 10).Append(1).Select(n => n.ToString()), loops);
+			Assert.True(Regex.Matches(result, @"Moves\[\d+\] Target-1\[\d+/002\]").Count >= 10);
+		}
+		finally
+		{
+			Directory.SetCurrentDirectory(folder);
+			Directory.Delete(temp, true);
+		}
+	}
+}
