@@ -1,6 +1,7 @@
 // The start: one job a run, printing what the game shows.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 public static class Program
@@ -17,8 +18,10 @@ public static class Program
 				return Hint(int.Parse(args[1]));
 			case "settings":
 				return Settings();
+			case "autotest":
+				return AutoTest(int.Parse(args[1]), int.Parse(args[2]));
 			default:
-				Console.WriteLine("usage: play STAGE [x,y,d ...] [giveup] | hint STAGE | settings");
+				Console.WriteLine("usage: play STAGE [x,y,d ...] [giveup] | hint STAGE | settings | autotest START END");
 				return 2;
 		}
 	}
@@ -149,6 +152,18 @@ public static class Program
 		Console.WriteLine("facebook button: " + button.GetComponent<JMSettingFacebookConnectButton>()._buttonLabel.text);
 		Player.Click(button);
 		Console.WriteLine("> click: clip " + MusicManager.GetInstance().channels[0].clip.name);
+		return 0;
+	}
+
+	// The splash starts the game's own test loop; nothing in the game stops it, so the host does.
+	static int AutoTest(int start, int end)
+	{
+		Scene.Build(true, start, end);
+		while (UserManager.GetInstance().Stage <= end)
+		{
+			PlayerLoop.Step();
+		}
+		Console.Write(File.ReadAllText(Application.dataPath + "//AutoTestResult.txt"));
 		return 0;
 	}
 

@@ -941,7 +941,7 @@ public partial class GameEngine : MonoBehaviour
 			logResultWriter.WriteLine(outputLogBufferString);
 			logResultWriter.Close();
 			logResultWriter.Dispose();
-			outputLogBufferString = string.Empty;
+			outputLogBufferString = s + '\n';
 		}
 		else
 		{
@@ -1076,11 +1076,10 @@ public partial class GameEngine : MonoBehaviour
 		if(AutoTest)
 		{
 			loopTime++;
-			// Each level is played in up to 10 loops before the next level starts. The reset to 0
-			// makes later levels run 11 loops, numbered 0 to 10.
+			// Each level is played in 10 loops, numbered 1 to 10, before the next level starts.
 			if(loopTime > 10)
 			{
-				loopTime = 0;
+				loopTime = 1;
 				currentTestStage++;
 			}
 			UserManager.GetInstance().Stage = currentTestStage;
@@ -1102,7 +1101,7 @@ public partial class GameEngine : MonoBehaviour
 			loopTime++;
 			if(loopTime > 10)
 			{
-				loopTime = 0;
+				loopTime = 1;
 				currentTestStage++;
 			}
 			UserManager.GetInstance().Stage = currentTestStage;
@@ -1123,7 +1122,7 @@ public partial class GameEngine : MonoBehaviour
 			loopTime++;
 			if(loopTime > 10)
 			{
-				loopTime = 0;
+				loopTime = 1;
 				currentTestStage++;
 			}
 			UserManager.GetInstance().Stage = currentTestStage;
