@@ -1682,6 +1682,7 @@ public partial class GameEngine : MonoBehaviour {
         StageManager stage = StageManager.GetInstance();
         _gameState = GAME_STATE_INIT;
         gameInitFinished = false;
+        _viewWindowSlipping = false;
         _pendingGameLose = false;
         _pendingGameVictory = false;
         victoryAnimingFlag = false;

@@ -423,6 +423,7 @@ public class StageManager : MonoBehaviour
 		{
 			// Frame mud codes are M1..M4 (no-cube mud starts with N).
 			_background[x, y].RemoveAll(code => code.StartsWith("M"));
+			_mud[x, y] = 0;
 			AddGatherNum((int)GameWorld.CubeType.BACKGROUND_POINT_FRAME_MUD, 1);
 		}
 	}

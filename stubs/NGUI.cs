@@ -8,11 +8,10 @@ public class UIWidget : MonoBehaviour
 	public float alpha = 1f;
 	public int depth;
 	public Color color = Color.white;
-	public int changeCount;
 
+	// Nothing is drawn, so there is nothing to refresh.
 	public void MarkAsChanged()
 	{
-		changeCount++;
 	}
 
 	// Sizing to the atlas's pixels needs the art, which is not here; the scale stays as set.

@@ -370,7 +370,6 @@ namespace UnityEngine
 
 		public static void Step()
 		{
-			Time.frameCount++;
 			Time.time += Time.deltaTime;
 			MonoBehaviour[] frame = behaviours.ToArray();
 			foreach (MonoBehaviour b in frame)
@@ -419,7 +418,6 @@ namespace UnityEngine
 			behaviours.Clear();
 			destroyQueue.Clear();
 			Time.time = 0;
-			Time.frameCount = 0;
 		}
 	}
 }

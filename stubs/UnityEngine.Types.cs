@@ -26,7 +26,6 @@ namespace UnityEngine
 	{
 		public float x, y, z;
 
-		public static readonly Vector3 zero = new Vector3(0, 0, 0);
 		public static readonly Vector3 one = new Vector3(1, 1, 1);
 
 		public Vector3(float x, float y, float z)
@@ -78,11 +77,6 @@ namespace UnityEngine
 			this.y = y;
 			this.z = z;
 			this.w = w;
-		}
-
-		public override string ToString()
-		{
-			return "(" + x + ", " + y + ", " + z + ", " + w + ")";
 		}
 	}
 
@@ -203,7 +197,6 @@ namespace UnityEngine
 	{
 		public static readonly float deltaTime = 0.02f;
 		public static float time;
-		public static int frameCount;
 	}
 
 	public class WaitForSeconds
@@ -246,11 +239,10 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f;
-		public bool isPlaying { get; private set; }
 
+		// There is no sound device: the clip set is the one that plays.
 		public void Play()
 		{
-			isPlaying = true;
 		}
 	}
 }
