@@ -30,6 +30,26 @@ public static class Player
 		target.SendMessage(message);
 	}
 
+	// Clicks the training banner's blank when the banner shows.
+	public static void ClickTrainingBlank()
+	{
+		if (MessageWindow.GetInstance().trainingBanner.activeSelf)
+		{
+			Click(MessageWindow.GetInstance().trainingBanner.transform.Find("Blank").gameObject);
+		}
+	}
+
+	// Builds the scene and shows the settings window; returns its Facebook button.
+	public static GameObject ShowSettings()
+	{
+		Scene.Build();
+		Frames(1);
+		GameObject window = MessageWindow.GetInstance().transform.parent.Find("SettingsWindow").gameObject;
+		window.SetActive(true);
+		Frames(1);
+		return window.transform.Find("FacebookButton").gameObject;
+	}
+
 	// A press on the cube at (x, y), then a drag of 40 units: 1 up (x+1), 2 down, 3 left, 4 right.
 	public static bool Drag(int x, int y, int direction)
 	{

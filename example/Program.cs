@@ -30,10 +30,7 @@ public static class Program
 	{
 		Player.PickStage(stage);
 		Console.WriteLine("stage " + stage + ": " + Player.ShowingWindow());
-		if (MessageWindow.GetInstance().trainingBanner.activeSelf)
-		{
-			Player.Click(MessageWindow.GetInstance().trainingBanner.transform.Find("Blank").gameObject);
-		}
+		Player.ClickTrainingBlank();
 		Player.Frames(Player.SETTLE_FRAMES);
 		PrintLaid();
 		PrintState();
@@ -98,10 +95,7 @@ public static class Program
 	static int Hint(int stage)
 	{
 		Player.PickStage(stage);
-		if (MessageWindow.GetInstance().trainingBanner.activeSelf)
-		{
-			Player.Click(MessageWindow.GetInstance().trainingBanner.transform.Find("Blank").gameObject);
-		}
+		Player.ClickTrainingBlank();
 		GameHint hint = GameHint.GetInstance();
 		UISprite sprite = hint.GetComponent<UISprite>();
 		int frames = 0;
@@ -143,12 +137,7 @@ public static class Program
 	// Shows the settings window, prints its Facebook button's label, clicks it and prints the clip played.
 	static int Settings()
 	{
-		Scene.Build();
-		Player.Frames(1);
-		GameObject window = MessageWindow.GetInstance().transform.parent.Find("SettingsWindow").gameObject;
-		window.SetActive(true);
-		Player.Frames(1);
-		GameObject button = window.transform.Find("FacebookButton").gameObject;
+		GameObject button = Player.ShowSettings();
 		Console.WriteLine("facebook button: " + button.GetComponent<JMSettingFacebookConnectButton>()._buttonLabel.text);
 		Player.Click(button);
 		Console.WriteLine("> click: clip " + MusicManager.GetInstance().channels[0].clip.name);

@@ -58,7 +58,7 @@ public class HintTests
 		Player.Frames(Player.SETTLE_FRAMES);
 		Assert.False(GameEngine.GetInstance().GameTimePlaying());
 		Assert.Equal(moves, StageManager.GetInstance().StageMoves);
-		Player.Click(MessageWindow.GetInstance().trainingBanner.transform.Find("Blank").gameObject);
+		Player.ClickTrainingBlank();
 		Assert.Equal("none", Player.ShowingWindow());
 		Player.Frames(1);
 		Assert.True(GameEngine.GetInstance().GameTimePlaying());
@@ -70,12 +70,7 @@ public class HintTests
 	[Fact]
 	public void SettingsButtonReadsConnectAndClicks()
 	{
-		Scene.Build();
-		Player.Frames(1);
-		GameObject window = MessageWindow.GetInstance().transform.parent.Find("SettingsWindow").gameObject;
-		window.SetActive(true);
-		Player.Frames(1);
-		GameObject button = window.transform.Find("FacebookButton").gameObject;
+		GameObject button = Player.ShowSettings();
 		Assert.Equal("Connect", button.GetComponent<JMSettingFacebookConnectButton>()._buttonLabel.text);
 		Player.Click(button);
 		Assert.Equal("button_click", MusicManager.GetInstance().channels[0].clip.name);

@@ -20,10 +20,7 @@ public class PlayTests
 	{
 		UnityEngine.Random.InitState(1);
 		Player.PickStage(stage);
-		if (MessageWindow.GetInstance().trainingBanner.activeSelf)
-		{
-			Player.Click(MessageWindow.GetInstance().trainingBanner.transform.Find("Blank").gameObject);
-		}
+		Player.ClickTrainingBlank();
 		Player.Frames(Player.SETTLE_FRAMES);
 	}
 
