@@ -1924,7 +1924,7 @@ public partial class GameEngine : MonoBehaviour {
                 }
                 else
                 {
-                    int colour = Random.Range(1, StageManager.GetInstance().GetColourNum() + 1);
+                    int colour = Random.Range(1, stage.GetColourNum() + 1);
                     cubeScript = CreateCube(i, j, colour, colour, 0, "");
                     cubeScript.transform.localPosition = GetCubePosition(row + entering, j);
                     entering++;
@@ -1960,9 +1960,13 @@ public partial class GameEngine : MonoBehaviour {
                 {
                     n++;
                 }
-                for (int k = 0; n >= 3 && !IsCubeOfType(i, j - 1, type) && k < n; k++)
+                // A run is marked from its first cell only.
+                if (n >= 3 && !IsCubeOfType(i, j - 1, type))
                 {
-                    rowRun[i, j + k] = true;
+                    for (int k = 0; k < n; k++)
+                    {
+                        rowRun[i, j + k] = true;
+                    }
                     found = true;
                 }
                 n = 1;
@@ -1970,9 +1974,12 @@ public partial class GameEngine : MonoBehaviour {
                 {
                     n++;
                 }
-                for (int k = 0; n >= 3 && (i == _currentWindowStartRow || !IsCubeOfType(i - 1, j, type)) && k < n; k++)
+                if (n >= 3 && (i == _currentWindowStartRow || !IsCubeOfType(i - 1, j, type)))
                 {
-                    columRun[i + k, j] = true;
+                    for (int k = 0; k < n; k++)
+                    {
+                        columRun[i + k, j] = true;
+                    }
                     found = true;
                 }
             }
