@@ -150,6 +150,8 @@ public static class Program
 		Scene.Build(true, start, end);
 		while (UserManager.GetInstance().Stage <= end)
 		{
+			// The tester clicks the training banner away, as in play.
+			Player.ClickTrainingBlank();
 			PlayerLoop.Step();
 		}
 		Console.Write(File.ReadAllText(Application.dataPath + "//AutoTestResult.txt"));
