@@ -1,4 +1,5 @@
 // The Unity player's part: runs frames and delivers touches and clicks as NGUI would.
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class Player
@@ -23,6 +24,16 @@ public static class Player
 		StageManager.GetInstance().ReInitStageData(stage);
 		UIManager.GetInstance().ShowView(ViewCreator.ViewData.ViewType.VIEW_GAME);
 		Frames(1);
+	}
+
+	public static List<Transform> Children(Transform parent)
+	{
+		List<Transform> list = new List<Transform>();
+		for (int i = 0; i < parent.childCount; i++)
+		{
+			list.Add(parent.GetChild(i));
+		}
+		return list;
 	}
 
 	public static void Click(GameObject target, string message = "OnClick")

@@ -60,7 +60,7 @@ public static class Program
 	{
 		Transform engine = GameEngine.GetInstance().transform;
 		int tiles = 0, borders = 0, shadows = 0, mud = 0;
-		foreach (Transform t in Children(engine.Find("BackgroundTilePanel")))
+		foreach (Transform t in Player.Children(engine.Find("BackgroundTilePanel")))
 		{
 			string sprite = t.GetComponent<UISprite>().spriteName;
 			if (t.name == "GameBoarder") borders++;
@@ -75,20 +75,10 @@ public static class Program
 				mud += stage.GetBackgroundMud(x, y) > 0 ? 1 : 0;
 			}
 		}
-		int frames = Children(engine.Find("BackgroundPanel")).FindAll(t => t.name == "FrameColor").Count;
-		int tips = Children(engine.Find("PowerPanel")).FindAll(t => t.name == "DiamondTips").Count;
+		int frames = Player.Children(engine.Find("BackgroundPanel")).FindAll(t => t.name == "FrameColor").Count;
+		int tips = Player.Children(engine.Find("PowerPanel")).FindAll(t => t.name == "DiamondTips").Count;
 		Vector4 clip = engine.Find("GamePanel").GetComponent<UIPanel>().clipRange;
 		Console.WriteLine("laid: " + tiles + " tiles, " + borders + " border strips, " + shadows + " shadows, " + mud + " mud, " + frames + " frame colours, " + tips + " diamond tips; clip " + clip.x + "," + clip.y + " " + clip.z + "x" + clip.w);
-	}
-
-	static List<Transform> Children(Transform parent)
-	{
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < parent.childCount; i++)
-		{
-			list.Add(parent.GetChild(i));
-		}
-		return list;
 	}
 
 	// Waits untouched until the hint shows, prints each cube its marker reaches for 3 s, then presses a cube.

@@ -6,13 +6,7 @@ public class BoardDisplayTests
 {
 	static List<Transform> Children(string panel)
 	{
-		Transform parent = GameEngine.GetInstance().transform.Find(panel);
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < parent.childCount; i++)
-		{
-			list.Add(parent.GetChild(i));
-		}
-		return list;
+		return Player.Children(GameEngine.GetInstance().transform.Find(panel));
 	}
 
 	static string Sprite(Transform t)
