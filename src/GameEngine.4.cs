@@ -213,7 +213,8 @@ public partial class GameEngine : MonoBehaviour
 						if(copiedData[i,j]==cube2Script.GetCubeType())
 						{
 							// 如果是生长方块生长一下
-							if(!cube2Script.IsChained() && !cube2Script.IsMusked())
+							GameCube cellScript = GetCubeScriptWithTarget(i,j);
+							if(!cellScript.IsChained() && !cellScript.IsMusked())
 							{
 								GrowAroundCube(i,j,ref growCubeFlags,ref growCubeTurn,selectedWindowRow,cubeLineNum);
 							}
