@@ -885,10 +885,16 @@ public partial class GameEngine : MonoBehaviour
     {
 		OutputLog("WaitForNextStep  =======");
 		// The guard flag stops overlapping coroutines from issuing two moves at once. A second
-		// call while one is waiting only logs.
+		// call while one is waiting only logs. It is cleared before DoNextStep, so that the wait
+		// DoNextStep starts when it finds no move runs.
 		if(!_waitingForNextStepFlag && _gamePlaying)
 		{
 			_waitingForNextStepFlag = true;
+			// The last look found no move: wait before the next, else DoNextStep calls straight back.
+			if(allPossibleMovesList.Count <= 0)
+			{
+				yield return new WaitForSeconds(0.5f);
+			}
 			// 如果有正在移动的就一直等待
 			while(HaveMuskMoving()||HaveMovingCubes()||_pendingCheckFruitsMoveFlag||_pendingCheckIfCanSwitch)
 			{
@@ -915,9 +921,13 @@ public partial class GameEngine : MonoBehaviour
 					Application.CaptureScreenshot("Snaps/Level_"+UserManager.GetInstance().Stage+"_Loop_"+loopTime+"_Moves_"+StageManager.GetInstance().StageMoves+".png");
 					yield return new WaitForSeconds(0.2f);
 				}
+				_waitingForNextStepFlag=false;
 				DoNextStep();
 			}
-			_waitingForNextStepFlag=false;
+			else
+			{
+				_waitingForNextStepFlag=false;
+			}
 		}
 		else
 		{

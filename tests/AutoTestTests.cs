@@ -36,4 +36,29 @@ public class AutoTestTests
 			Directory.Delete(temp, true);
 		}
 	}
+
+	// Stage 94's two cells never make a line: DoNextStep finds no move and waits to look again.
+	[Fact]
+	public void AutoTestLooksAgainWhenNoMoveIsLeft()
+	{
+		string folder = Directory.GetCurrentDirectory();
+		string temp = Directory.CreateTempSubdirectory().FullName;
+		Directory.SetCurrentDirectory(temp);
+		try
+		{
+			UnityEngine.Random.InitState(1);
+			Scene.Build(true, 94, 94);
+			for (int i = 0; i < 300; i++)
+			{
+				PlayerLoop.Step();
+			}
+			string result = File.ReadAllText(Path.Combine(temp, "AutoTestResult.txt"));
+			Assert.True(Regex.Matches(result, @"Moves\[05\]").Count > 2);
+		}
+		finally
+		{
+			Directory.SetCurrentDirectory(folder);
+			Directory.Delete(temp, true);
+		}
+	}
 }
