@@ -6,9 +6,9 @@ public partial class GameEngine : MonoBehaviour {
 		// A board of nine rows or fewer fits in the window. The clip centre stays at half of nine
 		// tiles and yPos is ignored.
 		if (row <= 9) {
-			_gamePanel.clipRange = new Vector4(_gamePanel.clipRange.x, (float)(9 * tileHeight) / 2.0f, _gamePanel.clipRange.z, _gamePanel.clipRange.w);			
-			_backgroundPanel.clipRange = new Vector4(_backgroundPanel.clipRange.x, (float)(9 * tileHeight) / 2.0f, _backgroundPanel.clipRange.z, _backgroundPanel.clipRange.w);			
-			_backgroundTilePanel.clipRange = new Vector4(_backgroundTilePanel.clipRange.x, (float)(9 * tileHeight) / 2.0f, _backgroundTilePanel.clipRange.z, _backgroundTilePanel.clipRange.w);			
+			_gamePanel.clipRange = new Vector4(_gamePanel.clipRange.x, 9 * tileHeight / 2.0f, _gamePanel.clipRange.z, _gamePanel.clipRange.w);			
+			_backgroundPanel.clipRange = new Vector4(_backgroundPanel.clipRange.x, 9 * tileHeight / 2.0f, _backgroundPanel.clipRange.z, _backgroundPanel.clipRange.w);			
+			_backgroundTilePanel.clipRange = new Vector4(_backgroundTilePanel.clipRange.x, 9 * tileHeight / 2.0f, _backgroundTilePanel.clipRange.z, _backgroundTilePanel.clipRange.w);			
 			_orignalPosition = _gamePanel.transform.localPosition;
 		}
 		else {
@@ -17,13 +17,13 @@ public partial class GameEngine : MonoBehaviour {
 			// clip centre of 160 + 360 = 520.
 			_gamePanel.transform.localPosition = new Vector3(_gamePanel.transform.localPosition.x, yPos, _gamePanel.transform.localPosition.z);
 			_powerPanel.transform.localPosition = new Vector3(_powerPanel.transform.localPosition.x, yPos, _powerPanel.transform.localPosition.z);
-			_gamePanel.clipRange = new Vector4(_gamePanel.clipRange.x, (float)(-yPos + 9 * tileHeight / 2.0f), _gamePanel.clipRange.z, _gamePanel.clipRange.w);			
+			_gamePanel.clipRange = new Vector4(_gamePanel.clipRange.x, -yPos + 9 * tileHeight / 2.0f, _gamePanel.clipRange.z, _gamePanel.clipRange.w);			
 			
 			_backgroundPanel.transform.localPosition = new Vector3(_backgroundPanel.transform.localPosition.x, yPos, _backgroundPanel.transform.localPosition.z);
-			_backgroundPanel.clipRange = new Vector4(_backgroundPanel.clipRange.x, (float)(-yPos + 9 * tileHeight / 2.0f), _backgroundPanel.clipRange.z, _backgroundPanel.clipRange.w);			
+			_backgroundPanel.clipRange = new Vector4(_backgroundPanel.clipRange.x, -yPos + 9 * tileHeight / 2.0f, _backgroundPanel.clipRange.z, _backgroundPanel.clipRange.w);			
 			
 			_backgroundTilePanel.transform.localPosition = new Vector3(_backgroundTilePanel.transform.localPosition.x, yPos, _backgroundTilePanel.transform.localPosition.z);
-			_backgroundTilePanel.clipRange = new Vector4(_backgroundTilePanel.clipRange.x, (float)(-yPos + 9 * tileHeight / 2.0f), _backgroundTilePanel.clipRange.z, _backgroundTilePanel.clipRange.w);			
+			_backgroundTilePanel.clipRange = new Vector4(_backgroundTilePanel.clipRange.x, -yPos + 9 * tileHeight / 2.0f, _backgroundTilePanel.clipRange.z, _backgroundTilePanel.clipRange.w);			
 			
 			_orignalPosition = _gamePanel.transform.localPosition;
 
