@@ -124,13 +124,11 @@ public partial class GameEngine : MonoBehaviour
 		GameCube  cube1Script;
 		GameCube  cube2Script;
 		int c1cox, c1coy, c2cox, c2coy;
-		MoveOV moveOV;
 		
 		// Each move is scored on its own. The scratch arrays are restored at the end of the loop
 		// body, and every branch that skips that restore must leave them untouched.
-		foreach(MoveOV enumerator in allPossibleMovesList)
+		foreach(MoveOV moveOV in allPossibleMovesList)
 		{
-			moveOV = enumerator;
 			cube1Script = moveOV.Cube1Script;
 			cube2Script = moveOV.Cube2Script;
 			

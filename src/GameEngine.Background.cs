@@ -719,8 +719,7 @@ public partial class GameEngine : MonoBehaviour
 		// Returns null unless the stage flags a frame colour here and its object exists.
 		if(StageManager.GetInstance().BackgroundFrameColor(xCo, yCo) && (_backgroundFrameColor[xCo, yCo] != null))
 		{
-			UISprite sprite = _backgroundFrameColor[xCo, yCo].GetComponent(typeof(UISprite)) as UISprite;
-			return sprite;
+			return _backgroundFrameColor[xCo, yCo].GetComponent(typeof(UISprite)) as UISprite;
 		}
 		return null;
 	}

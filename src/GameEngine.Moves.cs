@@ -208,7 +208,7 @@ public partial class GameEngine : MonoBehaviour {
 		allPossibleMovesList.Clear();
 		bool bDebug = false;
 		int i, j;
-		int int_cube_type, int_cube_temp;
+		int int_cube_temp;
 		GameCube cube1, cube2;
 		if (bDebug)
 		{
@@ -327,7 +327,6 @@ public partial class GameEngine : MonoBehaviour {
 					}
 					continue;
 				}
-				int_cube_type = cube1.GetCubeType();
 				int_cube_temp = _data[i,j];
 				
 				// The neighbour above must be inside the window.
@@ -349,8 +348,7 @@ public partial class GameEngine : MonoBehaviour {
 							OutputLog("GetAllPossibleMoves 1  i=" + i + ",j=" + j + " - DOWN");
 						}
 						cube2 = _cubeData[i - 1,j].GetComponent(typeof(GameCube)) as GameCube;
-						MoveOV onemove = new MoveOV(cube1, cube2, 4);
-						allPossibleMovesList.Add(onemove);
+						allPossibleMovesList.Add(new MoveOV(cube1, cube2, 4));
 						_data[i,j] = int_cube_temp;
 					}					
 				}
@@ -374,8 +372,7 @@ public partial class GameEngine : MonoBehaviour {
 							OutputLog("GetAllPossibleMoves 3  i=" + i + ",j=" + j + " - UP");
 						}
 						cube2 = _cubeData[i + 1,j].GetComponent(typeof(GameCube)) as GameCube;
-						MoveOV onemove = new MoveOV(cube1, cube2, 4);
-						allPossibleMovesList.Add(onemove);
+						allPossibleMovesList.Add(new MoveOV(cube1, cube2, 4));
 						_data[i,j] = int_cube_temp;
 					}					
 				}
@@ -395,8 +392,7 @@ public partial class GameEngine : MonoBehaviour {
 							OutputLog("GetAllPossibleMoves 5  i=" + i + ",j=" + j + " - LEFT");
 						}
 						cube2 = _cubeData[i,j - 1].GetComponent(typeof(GameCube)) as GameCube;
-						MoveOV onemove = new MoveOV(cube1, cube2, 4);
-						allPossibleMovesList.Add(onemove);
+						allPossibleMovesList.Add(new MoveOV(cube1, cube2, 4));
 						_data[i,j] = int_cube_temp;
 					}					
 				}
@@ -416,8 +412,7 @@ public partial class GameEngine : MonoBehaviour {
 							OutputLog("GetAllPossibleMoves 7  i=" + i + ",j=" + j + " - RIGHT");
 						}
 						cube2 = _cubeData[i,j + 1].GetComponent(typeof(GameCube)) as GameCube;
-						MoveOV onemove = new MoveOV(cube1, cube2, 4);
-						allPossibleMovesList.Add(onemove);
+						allPossibleMovesList.Add(new MoveOV(cube1, cube2, 4));
 						_data[i,j] = int_cube_temp;
 					}					
 				}

@@ -609,9 +609,6 @@ public partial class GameEngine : MonoBehaviour {
     /// </summary>
     public bool DoEliminationOneCube(int resPower, GameCube clickedCubeScript)
     {
-        int blocksTotalNum = 0;
-        int blocksNum = 0;
-
         for (int i = _currentWindowStartRow; i <= row - 1; i++)
         {
             for (int j = 0; j < colum; j++)
