@@ -740,7 +740,7 @@ public partial class GameEngine : MonoBehaviour
 				OutputLog("CaculateAllMovesScores  calculate normal scores");
 			}
 			// 普通的计算
-			for(int i=CurrentWindowStartRow;i<CurrentWindowStartRow+9;i++)
+			for(int i=CurrentWindowStartRow;i<CurrentWindowStartRow+StageManager.WINDOW_ROWS;i++)
 			{
 				for(int j=0;j<cubeLineNum;j++)
 				{

@@ -11,7 +11,7 @@ public partial class GameEngine : MonoBehaviour
 	{
 		int result = 0;
 		
-		if(xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + 9)
+		if(xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + StageManager.WINDOW_ROWS)
 		{
 			return result;	
 		}

@@ -5,10 +5,10 @@ public partial class GameEngine : MonoBehaviour {
 	private void SetViewWindowByY(float yPos) {
 		// A board of nine rows or fewer fits in the window. The clip centre stays at half of nine
 		// tiles and yPos is ignored.
-		if (row <= 9) {
-			_gamePanel.clipRange = new Vector4(_gamePanel.clipRange.x, 9 * tileHeight / 2.0f, _gamePanel.clipRange.z, _gamePanel.clipRange.w);			
-			_backgroundPanel.clipRange = new Vector4(_backgroundPanel.clipRange.x, 9 * tileHeight / 2.0f, _backgroundPanel.clipRange.z, _backgroundPanel.clipRange.w);			
-			_backgroundTilePanel.clipRange = new Vector4(_backgroundTilePanel.clipRange.x, 9 * tileHeight / 2.0f, _backgroundTilePanel.clipRange.z, _backgroundTilePanel.clipRange.w);			
+		if (row <= StageManager.WINDOW_ROWS) {
+			_gamePanel.clipRange = new Vector4(_gamePanel.clipRange.x, StageManager.WINDOW_ROWS * tileHeight / 2.0f, _gamePanel.clipRange.z, _gamePanel.clipRange.w);			
+			_backgroundPanel.clipRange = new Vector4(_backgroundPanel.clipRange.x, StageManager.WINDOW_ROWS * tileHeight / 2.0f, _backgroundPanel.clipRange.z, _backgroundPanel.clipRange.w);			
+			_backgroundTilePanel.clipRange = new Vector4(_backgroundTilePanel.clipRange.x, StageManager.WINDOW_ROWS * tileHeight / 2.0f, _backgroundTilePanel.clipRange.z, _backgroundTilePanel.clipRange.w);			
 			_orignalPosition = _gamePanel.transform.localPosition;
 		}
 		else {
@@ -17,13 +17,13 @@ public partial class GameEngine : MonoBehaviour {
 			// clip centre of 160 + 360 = 520.
 			_gamePanel.transform.localPosition = new Vector3(_gamePanel.transform.localPosition.x, yPos, _gamePanel.transform.localPosition.z);
 			_powerPanel.transform.localPosition = new Vector3(_powerPanel.transform.localPosition.x, yPos, _powerPanel.transform.localPosition.z);
-			_gamePanel.clipRange = new Vector4(_gamePanel.clipRange.x, -yPos + 9 * tileHeight / 2.0f, _gamePanel.clipRange.z, _gamePanel.clipRange.w);			
+			_gamePanel.clipRange = new Vector4(_gamePanel.clipRange.x, -yPos + StageManager.WINDOW_ROWS * tileHeight / 2.0f, _gamePanel.clipRange.z, _gamePanel.clipRange.w);			
 			
 			_backgroundPanel.transform.localPosition = new Vector3(_backgroundPanel.transform.localPosition.x, yPos, _backgroundPanel.transform.localPosition.z);
-			_backgroundPanel.clipRange = new Vector4(_backgroundPanel.clipRange.x, -yPos + 9 * tileHeight / 2.0f, _backgroundPanel.clipRange.z, _backgroundPanel.clipRange.w);			
+			_backgroundPanel.clipRange = new Vector4(_backgroundPanel.clipRange.x, -yPos + StageManager.WINDOW_ROWS * tileHeight / 2.0f, _backgroundPanel.clipRange.z, _backgroundPanel.clipRange.w);			
 			
 			_backgroundTilePanel.transform.localPosition = new Vector3(_backgroundTilePanel.transform.localPosition.x, yPos, _backgroundTilePanel.transform.localPosition.z);
-			_backgroundTilePanel.clipRange = new Vector4(_backgroundTilePanel.clipRange.x, -yPos + 9 * tileHeight / 2.0f, _backgroundTilePanel.clipRange.z, _backgroundTilePanel.clipRange.w);			
+			_backgroundTilePanel.clipRange = new Vector4(_backgroundTilePanel.clipRange.x, -yPos + StageManager.WINDOW_ROWS * tileHeight / 2.0f, _backgroundTilePanel.clipRange.z, _backgroundTilePanel.clipRange.w);			
 			
 			_orignalPosition = _gamePanel.transform.localPosition;
 
@@ -79,7 +79,7 @@ public partial class GameEngine : MonoBehaviour {
 
 		// Only the nine rows starting at _currentWindowStartRow take part, so cells outside the
 		// window are never a landing cell.
-		if (xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + 9)
+		if (xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + StageManager.WINDOW_ROWS)
 		{
 			if (bDebug)
 			{
@@ -140,7 +140,7 @@ public partial class GameEngine : MonoBehaviour {
 				nxt_xCo = -1; //to lead it ends loop
 			}
 		}
-		for(nxt_xCo = xCo + 1; nxt_xCo < _currentWindowStartRow + 9; nxt_xCo++)
+		for(nxt_xCo = xCo + 1; nxt_xCo < _currentWindowStartRow + StageManager.WINDOW_ROWS; nxt_xCo++)
 		{
 			if (IsCubeOfType(nxt_xCo, yCo, type))
 			{
@@ -280,7 +280,7 @@ public partial class GameEngine : MonoBehaviour {
 		}
 		// Every swap is tested from both ends, so a swap that completes lines for both pieces is
 		// listed twice, once from each cube.
-		for (i = _currentWindowStartRow; i < _currentWindowStartRow + 9; i++)
+		for (i = _currentWindowStartRow; i < _currentWindowStartRow + StageManager.WINDOW_ROWS; i++)
 		{
 			for (j = 0; j < colum; j++)
 			{
@@ -676,7 +676,7 @@ public partial class GameEngine : MonoBehaviour {
 	/// </summary>
 	private int DestroyCubeScore(int xCo, int yCo)
 	{
-		if (xCo < CurrentWindowStartRow|| xCo >= CurrentWindowStartRow + 9)
+		if (xCo < CurrentWindowStartRow|| xCo >= CurrentWindowStartRow + StageManager.WINDOW_ROWS)
 		{
             return 0;
         }
@@ -809,7 +809,7 @@ public partial class GameEngine : MonoBehaviour {
 	/// </summary>
 	private int GrowCubeScore(int xCo, int yCo, int cubeType)
 	{
-		if (xCo < CurrentWindowStartRow|| xCo >= CurrentWindowStartRow + 9)
+		if (xCo < CurrentWindowStartRow|| xCo >= CurrentWindowStartRow + StageManager.WINDOW_ROWS)
 		{
             return 0;
         }
@@ -1103,7 +1103,7 @@ public partial class GameEngine : MonoBehaviour {
 
 	private void CheckCubePower(int xCo, int yCo, ref bool[,] destroyFlag, ref bool[,] growFlag, ref int[,] growType, int totalRow, int totalColum, ref GameObject[,] tempCubeData)
 	{	
-		if (xCo < CurrentWindowStartRow|| xCo >= CurrentWindowStartRow + 9)
+		if (xCo < CurrentWindowStartRow|| xCo >= CurrentWindowStartRow + StageManager.WINDOW_ROWS)
 		{
             return;
         }
@@ -1155,7 +1155,7 @@ public partial class GameEngine : MonoBehaviour {
 	
 	private void DestroySingleCube(int xCo, int yCo, ref bool[,] destroyFlag, int totalRow, int totalColum)
 	{
-		if (xCo < CurrentWindowStartRow|| xCo >= CurrentWindowStartRow + 9)
+		if (xCo < CurrentWindowStartRow|| xCo >= CurrentWindowStartRow + StageManager.WINDOW_ROWS)
 		{
             return;
         }
@@ -1176,7 +1176,7 @@ public partial class GameEngine : MonoBehaviour {
 			OutputLog("DestroyAndGrowAroundCube  enter [" + xCo + "," + yCo + "]");
 		}
 		
-		if (xCo < CurrentWindowStartRow|| xCo >= CurrentWindowStartRow + 9)
+		if (xCo < CurrentWindowStartRow|| xCo >= CurrentWindowStartRow + StageManager.WINDOW_ROWS)
 		{
             return;
         }
@@ -1266,7 +1266,7 @@ public partial class GameEngine : MonoBehaviour {
 	
 	private bool IsSameCubeType(int cubeType, int xCo, int yCo, ref int[,] tempData, ref GameObject[,] tempCubeData)
 	{
-		if (xCo < CurrentWindowStartRow|| xCo >= CurrentWindowStartRow + 9)
+		if (xCo < CurrentWindowStartRow|| xCo >= CurrentWindowStartRow + StageManager.WINDOW_ROWS)
 		{
 			return false;
 		}

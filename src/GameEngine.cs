@@ -295,7 +295,7 @@ public partial class GameEngine : MonoBehaviour {
     /// </summary>
     bool IsMostTopCube(GameCube cubeScript)
     {
-        for (int i = _currentWindowStartRow; i < _currentWindowStartRow + 9; i++)
+        for (int i = _currentWindowStartRow; i < _currentWindowStartRow + StageManager.WINDOW_ROWS; i++)
         {
             GameCube cs = GetCubeScriptWithTarget(i, cubeScript.GetCOY());
             if (cs == null)
@@ -325,7 +325,7 @@ public partial class GameEngine : MonoBehaviour {
 
     bool IsMostBottomCube(GameCube cubeScript)
     {
-        for (int i = _currentWindowStartRow; i < _currentWindowStartRow + 9; i++)
+        for (int i = _currentWindowStartRow; i < _currentWindowStartRow + StageManager.WINDOW_ROWS; i++)
         {
             GameCube cs = GetCubeScriptWithTarget(i, cubeScript.GetCOY());
             if (cs == null)
@@ -564,7 +564,7 @@ public partial class GameEngine : MonoBehaviour {
     /// </summary>
     public bool CheckFrameBorderColum(int c)
     {
-        for (int i = _currentWindowStartRow; i < _currentWindowStartRow + 9; i++)
+        for (int i = _currentWindowStartRow; i < _currentWindowStartRow + StageManager.WINDOW_ROWS; i++)
         {
             if (StageManager.GetInstance().BackgroundFrameBorderBottom1(i, c) ||
                 StageManager.GetInstance().BackgroundFrameBorderBottom2(i, c) ||
@@ -718,7 +718,7 @@ public partial class GameEngine : MonoBehaviour {
     int CheckCanEliminate(int xCo, int yCo, int type)
     {
         int num = 0;
-        if (xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + 9)
+        if (xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + StageManager.WINDOW_ROWS)
         {
             return num;
         }
@@ -830,7 +830,7 @@ public partial class GameEngine : MonoBehaviour {
     /// </summary>
     bool CubeOfType1(int xCo, int yCo, int type)
     {
-        if (xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + 9)
+        if (xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + StageManager.WINDOW_ROWS)
         {
             return false;
         }
@@ -944,7 +944,7 @@ public partial class GameEngine : MonoBehaviour {
             default:
                 return;
         }
-        if (xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + 9 || toX < _currentWindowStartRow || toX >= _currentWindowStartRow + 9)
+        if (xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + StageManager.WINDOW_ROWS || toX < _currentWindowStartRow || toX >= _currentWindowStartRow + StageManager.WINDOW_ROWS)
         {
             return;
         }
@@ -1154,7 +1154,7 @@ public partial class GameEngine : MonoBehaviour {
         {
             return;
         }
-        if (xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + 9)
+        if (xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + StageManager.WINDOW_ROWS)
         {
             return;
         }
@@ -1200,7 +1200,7 @@ public partial class GameEngine : MonoBehaviour {
         {
             return 0;
         }
-        if (xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + 9)
+        if (xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + StageManager.WINDOW_ROWS)
         {
             return 0;
         }
@@ -1222,7 +1222,7 @@ public partial class GameEngine : MonoBehaviour {
             }
         }
         r3 = xCo + 1;
-        for (; r3 < _currentWindowStartRow + 9; r3++)
+        for (; r3 < _currentWindowStartRow + StageManager.WINDOW_ROWS; r3++)
         {
             if (IsCubeOfType(r3, yCo, _data[xCo, yCo]))
             {
@@ -1273,7 +1273,7 @@ public partial class GameEngine : MonoBehaviour {
             GameCube gameCube = _cubeData[xCo, yCo].GetComponent(typeof(GameCube)) as GameCube;
             // Only cube types up to 7 that the stage gathers report their OutputNum; every other
             // case returns 0.
-            if (gameCube.GetCubeType() <= 7 && StageManager.GetInstance().IsCubeTypeInGather(gameCube.GetCubeType()))
+            if (gameCube.GetCubeType() <= (int)GameWorld.CubeType.CUBE_7 && StageManager.GetInstance().IsCubeTypeInGather(gameCube.GetCubeType()))
             {
                 stoneNum = gameCube.OutputNum;
             }
@@ -1337,7 +1337,7 @@ public partial class GameEngine : MonoBehaviour {
         {
             return;
         }
-        if (xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + 9)
+        if (xCo < _currentWindowStartRow || xCo >= _currentWindowStartRow + StageManager.WINDOW_ROWS)
         {
             return;
         }
@@ -1497,7 +1497,7 @@ public partial class GameEngine : MonoBehaviour {
     /// </summary>
     public void ResetAllCubesPowerTipsFlag()
     {
-        for (int i = _currentWindowStartRow + 9 - 1; i >= _currentWindowStartRow; i--)
+        for (int i = _currentWindowStartRow + StageManager.WINDOW_ROWS - 1; i >= _currentWindowStartRow; i--)
         {
             for (int j = 0; j < colum; j++)
             {
@@ -1516,7 +1516,7 @@ public partial class GameEngine : MonoBehaviour {
 
     public void HideAllCubesPowerTips()
     {
-        for (int i = _currentWindowStartRow + 9 - 1; i >= _currentWindowStartRow; i--)
+        for (int i = _currentWindowStartRow + StageManager.WINDOW_ROWS - 1; i >= _currentWindowStartRow; i--)
         {
             for (int j = 0; j < colum; j++)
             {
@@ -1540,7 +1540,7 @@ public partial class GameEngine : MonoBehaviour {
     public void UpdateAllCubesPowerTips()
     {
         ResetAllCubesPowerTipsFlag();
-        for (int i = _currentWindowStartRow + 9 - 1; i >= _currentWindowStartRow; i--)
+        for (int i = _currentWindowStartRow + StageManager.WINDOW_ROWS - 1; i >= _currentWindowStartRow; i--)
         {
             for (int j = 0; j < colum; j++)
             {
@@ -1789,7 +1789,7 @@ public partial class GameEngine : MonoBehaviour {
         {
             return;
         }
-        _viewWindowY = -(row - 9) * tileHeight;
+        _viewWindowY = -(row - StageManager.WINDOW_ROWS) * tileHeight;
         _viewWindowSlipping = true;
         SlideViewWindow();
     }
@@ -1797,7 +1797,7 @@ public partial class GameEngine : MonoBehaviour {
     void SlideViewWindow()
     {
         float target = -_currentWindowStartRow * tileHeight;
-        _viewWindowY = row <= 9 ? target : System.Math.Min(_viewWindowY + VIEW_WINDOW_SLIDE_SPEED * Time.deltaTime, target);
+        _viewWindowY = row <= StageManager.WINDOW_ROWS ? target : System.Math.Min(_viewWindowY + VIEW_WINDOW_SLIDE_SPEED * Time.deltaTime, target);
         SetViewWindowByY(_viewWindowY);
         if (_viewWindowY >= target)
         {
@@ -1942,7 +1942,7 @@ public partial class GameEngine : MonoBehaviour {
         bool[,] rowRun = new bool[row, colum];
         bool[,] columRun = new bool[row, colum];
         bool found = false;
-        int windowEnd = System.Math.Min(row, _currentWindowStartRow + 9);
+        int windowEnd = System.Math.Min(row, _currentWindowStartRow + StageManager.WINDOW_ROWS);
         for (int i = _currentWindowStartRow; i < windowEnd; i++)
         {
             for (int j = 0; j < colum; j++)
@@ -2092,7 +2092,7 @@ public partial class GameEngine : MonoBehaviour {
     {
         int dx = direction == 1 ? 1 : (direction == 2 ? -1 : 0);
         int dy = direction == 4 ? 1 : (direction == 3 ? -1 : 0);
-        for (int i = xCo + dx, j = yCo + dy; i >= _currentWindowStartRow && i < _currentWindowStartRow + 9 && j >= 0 && j < colum; i += dx, j += dy)
+        for (int i = xCo + dx, j = yCo + dy; i >= _currentWindowStartRow && i < _currentWindowStartRow + StageManager.WINDOW_ROWS && j >= 0 && j < colum; i += dx, j += dy)
         {
             DestroyCube(i, j);
         }

@@ -5,7 +5,7 @@ using UnityEngine;
 // Resources/Stages/Stage<N>.txt. x is the row (0 at the bottom), y the column.
 public class StageManager : MonoBehaviour
 {
-	const int WINDOW_ROWS = 9;
+	public const int WINDOW_ROWS = 9;
 	static readonly char[] Separators = { ' ', '\t', '\r' };
 
 	static StageManager _instance;
@@ -151,7 +151,7 @@ public class StageManager : MonoBehaviour
 	{
 		int i = 0;
 		int type = ReadNumber(token, ref i);
-		int colour = type >= 1 && type <= 7 ? type : 0;
+		int colour = type >= 1 && type <= (int)GameWorld.CubeType.CUBE_7 ? type : 0;
 		int power = 0;
 		if (i < token.Length && token[i] == '/')
 		{
