@@ -475,14 +475,14 @@ public partial class GameEngine : MonoBehaviour
 				copiedCubeData[c2cox,c2coy] = _cubeData[c1cox,c1coy];
 				
 				// 开始分横向计算
-				int tmpFor22;
+				int nextCo;
 				int h1,h2,v1,v2;
 				// Each count includes the swapped cube itself. h counts along the first index and
 				// v along the second, so h1 of 3 means a line of three through cube1.
 				h1=v1=h2=v2=1;
-				for(tmpFor22 = c1cox+1;tmpFor22<selectedWindowRow;tmpFor22++)
+				for(nextCo = c1cox+1;nextCo<selectedWindowRow;nextCo++)
 				{
-					if(IsSameCubeType(copiedData[c1cox,c1coy],tmpFor22,c1coy,ref copiedData,ref copiedCubeData))
+					if(IsSameCubeType(copiedData[c1cox,c1coy],nextCo,c1coy,ref copiedData,ref copiedCubeData))
 					{
 						h1++;
 					}
@@ -491,9 +491,9 @@ public partial class GameEngine : MonoBehaviour
 						break;
 					}
 				}
-				for(tmpFor22 = c1cox-1;tmpFor22>=0;tmpFor22--)
+				for(nextCo = c1cox-1;nextCo>=0;nextCo--)
 				{
-					if(IsSameCubeType(copiedData[c1cox,c1coy],tmpFor22,c1coy,ref copiedData,ref copiedCubeData))
+					if(IsSameCubeType(copiedData[c1cox,c1coy],nextCo,c1coy,ref copiedData,ref copiedCubeData))
 					{
 						h1++;
 					}
@@ -502,9 +502,9 @@ public partial class GameEngine : MonoBehaviour
 						break;
 					}
 				}
-				for(tmpFor22 = c2cox+1;tmpFor22<selectedWindowRow;tmpFor22++)
+				for(nextCo = c2cox+1;nextCo<selectedWindowRow;nextCo++)
 				{
-					if(IsSameCubeType(copiedData[c2cox,c2coy],tmpFor22,c2coy,ref copiedData,ref copiedCubeData))
+					if(IsSameCubeType(copiedData[c2cox,c2coy],nextCo,c2coy,ref copiedData,ref copiedCubeData))
 					{
 						h2++;
 					}
@@ -513,9 +513,9 @@ public partial class GameEngine : MonoBehaviour
 						break;
 					}
 				}
-				for(tmpFor22 = c2cox-1;tmpFor22>=0;tmpFor22--)
+				for(nextCo = c2cox-1;nextCo>=0;nextCo--)
 				{
-					if(IsSameCubeType(copiedData[c2cox,c2coy],tmpFor22,c2coy,ref copiedData,ref copiedCubeData))
+					if(IsSameCubeType(copiedData[c2cox,c2coy],nextCo,c2coy,ref copiedData,ref copiedCubeData))
 					{
 						h2++;
 					}
@@ -525,9 +525,9 @@ public partial class GameEngine : MonoBehaviour
 					}
 				}
 				// 纵向计算
-				for(tmpFor22 = c1coy+1;tmpFor22<cubeLineNum;tmpFor22++)
+				for(nextCo = c1coy+1;nextCo<cubeLineNum;nextCo++)
 				{
-					if(IsSameCubeType(copiedData[c1cox,c1coy],c1cox,tmpFor22,ref copiedData,ref copiedCubeData))
+					if(IsSameCubeType(copiedData[c1cox,c1coy],c1cox,nextCo,ref copiedData,ref copiedCubeData))
 					{
 						v1++;
 					}
@@ -536,9 +536,9 @@ public partial class GameEngine : MonoBehaviour
 						break;
 					}
 				}
-				for(tmpFor22 = c1coy-1;tmpFor22>=0;tmpFor22--)
+				for(nextCo = c1coy-1;nextCo>=0;nextCo--)
 				{
-					if(IsSameCubeType(copiedData[c1cox,c1coy],c1cox,tmpFor22,ref copiedData,ref copiedCubeData))
+					if(IsSameCubeType(copiedData[c1cox,c1coy],c1cox,nextCo,ref copiedData,ref copiedCubeData))
 					{
 						v1++;
 					}
@@ -547,9 +547,9 @@ public partial class GameEngine : MonoBehaviour
 						break;
 					}
 				}
-				for(tmpFor22 = c2coy+1;tmpFor22<cubeLineNum;tmpFor22++)
+				for(nextCo = c2coy+1;nextCo<cubeLineNum;nextCo++)
 				{
-					if(IsSameCubeType(copiedData[c2cox,c2coy],c2cox,tmpFor22,ref copiedData,ref copiedCubeData))
+					if(IsSameCubeType(copiedData[c2cox,c2coy],c2cox,nextCo,ref copiedData,ref copiedCubeData))
 					{
 						v2++;
 					}
@@ -558,9 +558,9 @@ public partial class GameEngine : MonoBehaviour
 						break;
 					}
 				}
-				for(tmpFor22 = c2coy-1;tmpFor22>=0;tmpFor22--)
+				for(nextCo = c2coy-1;nextCo>=0;nextCo--)
 				{
-					if(IsSameCubeType(copiedData[c2cox,c2coy],c2cox,tmpFor22,ref copiedData,ref copiedCubeData))
+					if(IsSameCubeType(copiedData[c2cox,c2coy],c2cox,nextCo,ref copiedData,ref copiedCubeData))
 					{
 						v2++;
 					}
@@ -619,11 +619,11 @@ public partial class GameEngine : MonoBehaviour
 					{
 						DestroyAndGrowAroundCube(c1cox,c1coy,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
 						                          selectedWindowRow,cubeLineNum,ref copiedCubeData);
-						for(tmpFor22 = c1cox+1;tmpFor22<selectedWindowRow;tmpFor22++)
+						for(nextCo = c1cox+1;nextCo<selectedWindowRow;nextCo++)
 						{
-							if(IsSameCubeType(copiedData[c1cox,c1coy],tmpFor22,c1coy,ref copiedData,ref copiedCubeData))
+							if(IsSameCubeType(copiedData[c1cox,c1coy],nextCo,c1coy,ref copiedData,ref copiedCubeData))
 							{
-								DestroyAndGrowAroundCube(tmpFor22,c1coy,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
+								DestroyAndGrowAroundCube(nextCo,c1coy,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
 								                          selectedWindowRow,cubeLineNum,ref copiedCubeData);
 							}
 							else
@@ -631,11 +631,11 @@ public partial class GameEngine : MonoBehaviour
 								break;
 							}
 						}
-						for(tmpFor22 = c1cox-1;tmpFor22>=0;tmpFor22--)
+						for(nextCo = c1cox-1;nextCo>=0;nextCo--)
 						{
-							if(IsSameCubeType(copiedData[c1cox,c1coy],tmpFor22,c1coy,ref copiedData,ref copiedCubeData))
+							if(IsSameCubeType(copiedData[c1cox,c1coy],nextCo,c1coy,ref copiedData,ref copiedCubeData))
 							{
-								DestroyAndGrowAroundCube(tmpFor22,c1coy,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
+								DestroyAndGrowAroundCube(nextCo,c1coy,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
 								                          selectedWindowRow,cubeLineNum,ref copiedCubeData);
 							}
 							else
@@ -648,11 +648,11 @@ public partial class GameEngine : MonoBehaviour
 					{
 						DestroyAndGrowAroundCube(c2cox,c2coy,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
 						                          selectedWindowRow,cubeLineNum,ref copiedCubeData);
-						for(tmpFor22 = c2cox+1;tmpFor22<selectedWindowRow;tmpFor22++)
+						for(nextCo = c2cox+1;nextCo<selectedWindowRow;nextCo++)
 						{
-							if(IsSameCubeType(copiedData[c2cox,c2coy],tmpFor22,c2coy,ref copiedData,ref copiedCubeData))
+							if(IsSameCubeType(copiedData[c2cox,c2coy],nextCo,c2coy,ref copiedData,ref copiedCubeData))
 							{
-								DestroyAndGrowAroundCube(tmpFor22,c2coy,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
+								DestroyAndGrowAroundCube(nextCo,c2coy,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
 								                          selectedWindowRow,cubeLineNum,ref copiedCubeData);
 							}
 							else
@@ -660,11 +660,11 @@ public partial class GameEngine : MonoBehaviour
 								break;
 							}
 						}
-						for(tmpFor22 = c2cox-1;tmpFor22>=0;tmpFor22--)
+						for(nextCo = c2cox-1;nextCo>=0;nextCo--)
 						{
-							if(IsSameCubeType(copiedData[c2cox,c2coy],tmpFor22,c2coy,ref copiedData,ref copiedCubeData))
+							if(IsSameCubeType(copiedData[c2cox,c2coy],nextCo,c2coy,ref copiedData,ref copiedCubeData))
 							{
-								DestroyAndGrowAroundCube(tmpFor22,c2coy,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
+								DestroyAndGrowAroundCube(nextCo,c2coy,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
 								                          selectedWindowRow,cubeLineNum,ref copiedCubeData);
 							}
 							else
@@ -677,11 +677,11 @@ public partial class GameEngine : MonoBehaviour
 					{
 						DestroyAndGrowAroundCube(c1cox,c1coy,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
 						                          selectedWindowRow,cubeLineNum,ref copiedCubeData);
-						for(tmpFor22 = c1coy+1;tmpFor22<cubeLineNum;tmpFor22++)
+						for(nextCo = c1coy+1;nextCo<cubeLineNum;nextCo++)
 						{
-							if(IsSameCubeType(copiedData[c1cox,c1coy],c1cox,tmpFor22,ref copiedData,ref copiedCubeData))
+							if(IsSameCubeType(copiedData[c1cox,c1coy],c1cox,nextCo,ref copiedData,ref copiedCubeData))
 							{
-								DestroyAndGrowAroundCube(c1cox,tmpFor22,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
+								DestroyAndGrowAroundCube(c1cox,nextCo,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
 								                          selectedWindowRow,cubeLineNum,ref copiedCubeData);
 							}
 							else
@@ -689,11 +689,11 @@ public partial class GameEngine : MonoBehaviour
 								break;
 							}
 						}
-						for(tmpFor22 = c1coy-1;tmpFor22>=0;tmpFor22--)
+						for(nextCo = c1coy-1;nextCo>=0;nextCo--)
 						{
-							if(IsSameCubeType(copiedData[c1cox,c1coy],c1cox,tmpFor22,ref copiedData,ref copiedCubeData))
+							if(IsSameCubeType(copiedData[c1cox,c1coy],c1cox,nextCo,ref copiedData,ref copiedCubeData))
 							{
-								DestroyAndGrowAroundCube(c1cox,tmpFor22,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
+								DestroyAndGrowAroundCube(c1cox,nextCo,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
 								                          selectedWindowRow,cubeLineNum,ref copiedCubeData);
 							}
 							else
@@ -706,11 +706,11 @@ public partial class GameEngine : MonoBehaviour
 					{
 						DestroyAndGrowAroundCube(c2cox,c2coy,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
 						                          selectedWindowRow,cubeLineNum,ref copiedCubeData);
-						for(tmpFor22 = c2coy+1;tmpFor22<cubeLineNum;tmpFor22++)
+						for(nextCo = c2coy+1;nextCo<cubeLineNum;nextCo++)
 						{
-							if(IsSameCubeType(copiedData[c2cox,c2coy],c2cox,tmpFor22,ref copiedData,ref copiedCubeData))
+							if(IsSameCubeType(copiedData[c2cox,c2coy],c2cox,nextCo,ref copiedData,ref copiedCubeData))
 							{
-								DestroyAndGrowAroundCube(c2cox,tmpFor22,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
+								DestroyAndGrowAroundCube(c2cox,nextCo,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
 								                          selectedWindowRow,cubeLineNum,ref copiedCubeData);
 							}
 							else
@@ -718,11 +718,11 @@ public partial class GameEngine : MonoBehaviour
 								break;
 							}
 						}
-						for(tmpFor22 = c2coy-1;tmpFor22>=0;tmpFor22--)
+						for(nextCo = c2coy-1;nextCo>=0;nextCo--)
 						{
-							if(IsSameCubeType(copiedData[c2cox,c2coy],c2cox,tmpFor22,ref copiedData,ref copiedCubeData))
+							if(IsSameCubeType(copiedData[c2cox,c2coy],c2cox,nextCo,ref copiedData,ref copiedCubeData))
 							{
-								DestroyAndGrowAroundCube(c2cox,tmpFor22,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
+								DestroyAndGrowAroundCube(c2cox,nextCo,ref testBoolArray,ref growCubeFlags,ref growCubeTurn,
 								                          selectedWindowRow,cubeLineNum,ref copiedCubeData);
 							}
 							else

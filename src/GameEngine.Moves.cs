@@ -208,7 +208,7 @@ public partial class GameEngine : MonoBehaviour {
 		allPossibleMovesList.Clear();
 		bool bDebug = false;
 		int i, j;
-		int int_cube_temp;
+		int originalType;
 		GameCube cube1, cube2;
 		if (bDebug)
 		{
@@ -327,7 +327,7 @@ public partial class GameEngine : MonoBehaviour {
 					}
 					continue;
 				}
-				int_cube_temp = _data[i,j];
+				originalType = _data[i,j];
 				
 				// The neighbour above must be inside the window.
 				if (i >= 1 + _currentWindowStartRow)
@@ -341,7 +341,7 @@ public partial class GameEngine : MonoBehaviour {
 						&& !IsCubeMushroom(i - 1, j)
 						&& _cubeData[i - 1,j] != null
 						&& !CheckFrameBorder(i, j, 4) // not move UP if frame border
-						&& IsPossibleMove(i - 1,j,int_cube_temp, cube1))
+						&& IsPossibleMove(i - 1,j,originalType, cube1))
 					{
 						if (bDebug)
 						{
@@ -349,12 +349,12 @@ public partial class GameEngine : MonoBehaviour {
 						}
 						cube2 = _cubeData[i - 1,j].GetComponent(typeof(GameCube)) as GameCube;
 						allPossibleMovesList.Add(new MoveOV(cube1, cube2, 4));
-						_data[i,j] = int_cube_temp;
+						_data[i,j] = originalType;
 					}					
 				}
 				// Restore the original type after every direction, whether or not a move was
 				// found, so _data is unchanged when the scan ends.
-				_data[i,j] = int_cube_temp;
+				_data[i,j] = originalType;
 				// The neighbour below may lie just past the nine-row window. IsPossibleMove then
 				// returns false, so the window's last row gets no downward move.
 				if (i < row - 1)
@@ -365,7 +365,7 @@ public partial class GameEngine : MonoBehaviour {
 						&& !IsCubeMushroom(i + 1, j)
 						&& _cubeData[i + 1,j] != null
 						&& !CheckFrameBorder(i, j, 3) // not move DOWN if frame border
-						&& IsPossibleMove(i + 1,j,int_cube_temp, cube1))
+						&& IsPossibleMove(i + 1,j,originalType, cube1))
 					{
 						if (bDebug)
 						{
@@ -373,10 +373,10 @@ public partial class GameEngine : MonoBehaviour {
 						}
 						cube2 = _cubeData[i + 1,j].GetComponent(typeof(GameCube)) as GameCube;
 						allPossibleMovesList.Add(new MoveOV(cube1, cube2, 4));
-						_data[i,j] = int_cube_temp;
+						_data[i,j] = originalType;
 					}					
 				}
-				_data[i,j] = int_cube_temp;
+				_data[i,j] = originalType;
 				if (j >= 1)
 				{
 					_data[i,j] = _data[i,j - 1];
@@ -385,7 +385,7 @@ public partial class GameEngine : MonoBehaviour {
 						&& !IsCubeMushroom(i, j - 1)
 						&& _cubeData[i,j - 1] != null
 						&& !CheckFrameBorder(i, j, 1) // not move RIGHT if frame border
-						&& IsPossibleMove(i,j - 1,int_cube_temp, cube1))
+						&& IsPossibleMove(i,j - 1,originalType, cube1))
 					{
 						if (bDebug)
 						{
@@ -393,10 +393,10 @@ public partial class GameEngine : MonoBehaviour {
 						}
 						cube2 = _cubeData[i,j - 1].GetComponent(typeof(GameCube)) as GameCube;
 						allPossibleMovesList.Add(new MoveOV(cube1, cube2, 4));
-						_data[i,j] = int_cube_temp;
+						_data[i,j] = originalType;
 					}					
 				}
-				_data[i,j] = int_cube_temp;
+				_data[i,j] = originalType;
 				if (j < colum - 1)
 				{
 					_data[i,j] = _data[i,j + 1];
@@ -405,7 +405,7 @@ public partial class GameEngine : MonoBehaviour {
 						&& !IsCubeMushroom(i, j + 1)
 						&& _cubeData[i,j + 1] != null
 						&& !CheckFrameBorder(i, j, 2) // not move LEFT if frame border
-						&& IsPossibleMove(i,j + 1,int_cube_temp, cube1))
+						&& IsPossibleMove(i,j + 1,originalType, cube1))
 					{				
 						if (bDebug)
 						{
@@ -413,10 +413,10 @@ public partial class GameEngine : MonoBehaviour {
 						}
 						cube2 = _cubeData[i,j + 1].GetComponent(typeof(GameCube)) as GameCube;
 						allPossibleMovesList.Add(new MoveOV(cube1, cube2, 4));
-						_data[i,j] = int_cube_temp;
+						_data[i,j] = originalType;
 					}					
 				}
-				_data[i,j] = int_cube_temp;
+				_data[i,j] = originalType;
 			}
 		}
 
