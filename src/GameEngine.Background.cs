@@ -257,31 +257,31 @@ public partial class GameEngine : MonoBehaviour
 		// centre. With a height of 1200, i runs from 0 to 600 in 11 steps, giving 44 particles.
 		for(int i = 0; i <= height / 2; i += 60)
 		{
-			GameObject cubeBg;
-			cubeBg = Instantiate(gameVictoryParticlePrefab) as GameObject;
-			cubeBg.transform.parent = GameView.GetInstance().transform;
-			cubeBg.transform.localScale = new Vector3(1, 1, 1);
-			cubeBg.transform.localPosition = new Vector3(- width / 2, i, -10);
-			cubeBg.name = "vParticle";
+			GameObject particle;
+			particle = Instantiate(gameVictoryParticlePrefab) as GameObject;
+			particle.transform.parent = GameView.GetInstance().transform;
+			particle.transform.localScale = new Vector3(1, 1, 1);
+			particle.transform.localPosition = new Vector3(- width / 2, i, -10);
+			particle.name = "vParticle";
 
-			cubeBg = Instantiate(gameVictoryParticlePrefab) as GameObject;
-			cubeBg.transform.parent = GameView.GetInstance().transform;
-			cubeBg.transform.localScale = new Vector3(1, 1, 1);
-			cubeBg.transform.localPosition = new Vector3(- width / 2, - i, -10);
-			cubeBg.name = "vParticle";
+			particle = Instantiate(gameVictoryParticlePrefab) as GameObject;
+			particle.transform.parent = GameView.GetInstance().transform;
+			particle.transform.localScale = new Vector3(1, 1, 1);
+			particle.transform.localPosition = new Vector3(- width / 2, - i, -10);
+			particle.name = "vParticle";
 
 
-			cubeBg = Instantiate(gameVictoryParticlePrefab) as GameObject;
-			cubeBg.transform.parent = GameView.GetInstance().transform;
-			cubeBg.transform.localScale = new Vector3(1, 1, 1);
-			cubeBg.transform.localPosition = new Vector3(width / 2, i, -10);
-			cubeBg.name = "vParticle";
+			particle = Instantiate(gameVictoryParticlePrefab) as GameObject;
+			particle.transform.parent = GameView.GetInstance().transform;
+			particle.transform.localScale = new Vector3(1, 1, 1);
+			particle.transform.localPosition = new Vector3(width / 2, i, -10);
+			particle.name = "vParticle";
 
-			cubeBg = Instantiate(gameVictoryParticlePrefab) as GameObject;
-			cubeBg.transform.parent = GameView.GetInstance().transform;
-			cubeBg.transform.localScale = new Vector3(1, 1, 1);
-			cubeBg.transform.localPosition = new Vector3(width / 2, - i, -10);
-			cubeBg.name = "vParticle";
+			particle = Instantiate(gameVictoryParticlePrefab) as GameObject;
+			particle.transform.parent = GameView.GetInstance().transform;
+			particle.transform.localScale = new Vector3(1, 1, 1);
+			particle.transform.localPosition = new Vector3(width / 2, - i, -10);
+			particle.name = "vParticle";
 
 		}
 
@@ -289,31 +289,31 @@ public partial class GameEngine : MonoBehaviour
 		// steps, giving 28 particles.
 		for(int i = 0; i < width / 2; i += 60)
 		{
-			GameObject cubeBg;
-			cubeBg = Instantiate(gameVictoryParticlePrefab) as GameObject;
-			cubeBg.transform.parent = GameView.GetInstance().transform;
-			cubeBg.transform.localScale = new Vector3(1, 1, 1);
-			cubeBg.transform.localPosition = new Vector3(i, - height / 2, -10);
-			cubeBg.name = "vParticle";
+			GameObject particle;
+			particle = Instantiate(gameVictoryParticlePrefab) as GameObject;
+			particle.transform.parent = GameView.GetInstance().transform;
+			particle.transform.localScale = new Vector3(1, 1, 1);
+			particle.transform.localPosition = new Vector3(i, - height / 2, -10);
+			particle.name = "vParticle";
 			
-			cubeBg = Instantiate(gameVictoryParticlePrefab) as GameObject;
-			cubeBg.transform.parent = GameView.GetInstance().transform;
-			cubeBg.transform.localScale = new Vector3(1, 1, 1);
-			cubeBg.transform.localPosition = new Vector3(i, height / 2, -10);
-			cubeBg.name = "vParticle";
+			particle = Instantiate(gameVictoryParticlePrefab) as GameObject;
+			particle.transform.parent = GameView.GetInstance().transform;
+			particle.transform.localScale = new Vector3(1, 1, 1);
+			particle.transform.localPosition = new Vector3(i, height / 2, -10);
+			particle.name = "vParticle";
 
 
-			cubeBg = Instantiate(gameVictoryParticlePrefab) as GameObject;
-			cubeBg.transform.parent = GameView.GetInstance().transform;
-			cubeBg.transform.localScale = new Vector3(1, 1, 1);
-			cubeBg.transform.localPosition = new Vector3(- i, - height / 2, -10);
-			cubeBg.name = "vParticle";
+			particle = Instantiate(gameVictoryParticlePrefab) as GameObject;
+			particle.transform.parent = GameView.GetInstance().transform;
+			particle.transform.localScale = new Vector3(1, 1, 1);
+			particle.transform.localPosition = new Vector3(- i, - height / 2, -10);
+			particle.name = "vParticle";
 			
-			cubeBg = Instantiate(gameVictoryParticlePrefab) as GameObject;
-			cubeBg.transform.parent = GameView.GetInstance().transform;
-			cubeBg.transform.localScale = new Vector3(1, 1, 1);
-			cubeBg.transform.localPosition = new Vector3(- i, height / 2, -10);
-			cubeBg.name = "vParticle";
+			particle = Instantiate(gameVictoryParticlePrefab) as GameObject;
+			particle.transform.parent = GameView.GetInstance().transform;
+			particle.transform.localScale = new Vector3(1, 1, 1);
+			particle.transform.localPosition = new Vector3(- i, height / 2, -10);
+			particle.name = "vParticle";
 		}
 
 	}
@@ -321,15 +321,15 @@ public partial class GameEngine : MonoBehaviour
 	public void HideVictoryParticle()
 	{
 		{
-			GameObject cubeBg;
+			GameObject child;
 			int count = GameView.GetInstance().transform.childCount;
 			// Destroy is deferred, so indexing children while destroying them does not skip any.
 			for(int i = 0; i < count; ++ i)
 			{
-				cubeBg = GameView.GetInstance().transform.GetChild(i).gameObject;
-				if(cubeBg.name.Equals("vParticle"))
+				child = GameView.GetInstance().transform.GetChild(i).gameObject;
+				if(child.name.Equals("vParticle"))
 				{
-				Destroy(cubeBg);
+				Destroy(child);
 				}
 			}
 		}
@@ -530,7 +530,7 @@ public partial class GameEngine : MonoBehaviour
 					int style2 = 1;
 					// Offset along the edge that lines the strip up with its rotated pivot; each
 					// side uses it on a different axis.
-					int scale = 9;
+					int borderOffset = 9;
 
 					// style1 and style2 pick the two end caps of this edge strip. 3 means the
 					// diagonal cell across the edge is playable (inner corner), 1 means the cell
@@ -576,7 +576,7 @@ public partial class GameEngine : MonoBehaviour
 						bottomBoarderSprite.MakePixelPerfect();
 						// Set after MakePixelPerfect, so the fixed 98x18 size is what remains.
 						bottomBoarderSprite.transform.localScale = new Vector3(98, 18, 1);
-						bottomBoarder.transform.localPosition = new Vector3((i + 1) * tileWidth + scale, j * tileHeight, 1);
+						bottomBoarder.transform.localPosition = new Vector3((i + 1) * tileWidth + borderOffset, j * tileHeight, 1);
 						bottomBoarder.transform.Rotate(new Vector3(0, 0, 1), 180);
 						
 					}
@@ -619,7 +619,7 @@ public partial class GameEngine : MonoBehaviour
 						topBoarderSprite.MarkAsChanged();
 						topBoarderSprite.MakePixelPerfect();
 						topBoarderSprite.transform.localScale = new Vector3(98, 18, 1);
-						topBoarder.transform.localPosition = new Vector3(i * tileWidth - scale, (j + 1) * tileHeight, 1);
+						topBoarder.transform.localPosition = new Vector3(i * tileWidth - borderOffset, (j + 1) * tileHeight, 1);
 						
 					}
 					if(NotValidCube(j, i - 1) == true)
@@ -661,7 +661,7 @@ public partial class GameEngine : MonoBehaviour
 						leftBoarderSprite.MarkAsChanged();
 						leftBoarderSprite.MakePixelPerfect();
 						leftBoarderSprite.transform.localScale = new Vector3(98, 18, 1);
-						leftBoarder.transform.localPosition = new Vector3(i * tileWidth, j * tileHeight - scale, 1);
+						leftBoarder.transform.localPosition = new Vector3(i * tileWidth, j * tileHeight - borderOffset, 1);
 						leftBoarder.transform.Rotate(new Vector3(0, 0, 1), 90);
 					}
 					if(NotValidCube(j, i + 1) == true)
@@ -703,7 +703,7 @@ public partial class GameEngine : MonoBehaviour
 						rightBoarderSprite.MarkAsChanged();
 						rightBoarderSprite.MakePixelPerfect();
 						rightBoarderSprite.transform.localScale = new Vector3(98, 18, 1);
-						rightBoarder.transform.localPosition = new Vector3((i + 1) * tileWidth, (j + 1) * tileHeight + scale, 1);
+						rightBoarder.transform.localPosition = new Vector3((i + 1) * tileWidth, (j + 1) * tileHeight + borderOffset, 1);
 						rightBoarder.transform.Rotate(new Vector3(0, 0, 1), 270);
 					}
 					

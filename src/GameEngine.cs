@@ -589,13 +589,13 @@ public partial class GameEngine : MonoBehaviour {
         GameCube gameCube = _cubeData[xCo, yCo].GetComponent(typeof(GameCube)) as GameCube;
         if (resPower > 0 && !gameCube.Equals(clickedCubeScript))
         {
-            GameObject temp = Instantiate(cubePowerGenBulletPrefab) as GameObject;
-            temp.transform.parent = _gamePanel.transform;
-            temp.transform.localPosition = gameCube.transform.localPosition;
-            temp.transform.localScale = new Vector3(tileWidth, tileHeight, 1.0f);
-            UISprite sprite = temp.GetComponent(typeof(UISprite)) as UISprite;
+            GameObject bullet = Instantiate(cubePowerGenBulletPrefab) as GameObject;
+            bullet.transform.parent = _gamePanel.transform;
+            bullet.transform.localPosition = gameCube.transform.localPosition;
+            bullet.transform.localScale = new Vector3(tileWidth, tileHeight, 1.0f);
+            UISprite sprite = bullet.GetComponent(typeof(UISprite)) as UISprite;
             sprite.alpha = 0.7f;
-            CubePowerGenBulletScript script = temp.GetComponent(typeof(CubePowerGenBulletScript)) as CubePowerGenBulletScript;
+            CubePowerGenBulletScript script = bullet.GetComponent(typeof(CubePowerGenBulletScript)) as CubePowerGenBulletScript;
             script.TargetCubeScript = clickedCubeScript;
             script.PowerType = resPower;
         }
