@@ -1,4 +1,4 @@
-// The start: one job a run, printing what the game shows.
+// The console host: runs the command its arguments name, printing what the game shows.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,8 +9,8 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		UnityEngine.Random.InitState(1);
-		string job = args.Length > 0 ? args[0] : "";
-		switch (job)
+		string command = args.Length > 0 ? args[0] : "";
+		switch (command)
 		{
 			case "play":
 				return Play(int.Parse(args[1]), args[2..]);
